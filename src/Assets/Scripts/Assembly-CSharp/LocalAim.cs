@@ -1,0 +1,43 @@
+using System;
+using System.Xml;
+using UnityEngine;
+
+public abstract class LocalAim : MonoBehaviour, XMLManageable
+{
+	public virtual bool IsObsolete()
+	{
+		return this.TargetNation == null || this.Duration <= 0;
+	}
+
+	public Nation GetNation()
+	{
+		return base.GetComponent<Nation>();
+	}
+
+	private void Awake()
+	{
+		this.Duration = 20;
+	}
+
+	public XmlElement GetXMLElement(XmlDocument document)
+	{
+		XmlElement xmlelement = document.CreateElement(base.GetType().Name);
+		xmlelement.SetAttribute("target", this.TargetNation.GetComponent<UIDContainer>().UID);
+		xmlelement.SetAttribute("duration", this.Duration.ToString());
+		return xmlelement;
+	}
+
+	public void ParseFromXML(XmlElement element)
+	{
+		this.TargetNation = WorldController.Instance.GetNationByUID(element.GetAttribute("target"));
+		this.Duration = int.Parse(element.GetAttribute("duration"));
+		if (this.TargetNation == null)
+		{
+			UnityEngine.Object.Destroy(this);
+		}
+	}
+
+	public Nation TargetNation;
+
+	public int Duration;
+}

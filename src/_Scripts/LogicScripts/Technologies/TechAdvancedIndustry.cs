@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechAdvancedIndustry : Technology
+{
+    public TechAdvancedIndustry():base()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechCamouflage : Technology
+{
+    public TechCamouflage():base()
+    {
+        
+    }
+}

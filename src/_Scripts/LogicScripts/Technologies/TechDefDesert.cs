@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechDefDesert : Technology
+{
+    public TechDefDesert():base()
+    {
+        
+    }
+}

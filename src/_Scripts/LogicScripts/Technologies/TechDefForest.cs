@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechDefForest : Technology
+{
+    public TechDefForest():base()
+    {
+        
+    }
+}

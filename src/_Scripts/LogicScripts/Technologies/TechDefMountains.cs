@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechDefMountains : Technology
+{
+    public TechDefMountains():base()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechDefPlane : Technology
+{
+    public TechDefPlane():base()
+    {
+        
+    }
+}

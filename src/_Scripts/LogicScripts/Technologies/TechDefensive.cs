@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechDefensive : Technology
+{
+    public TechDefensive():base()
+    {
+        
+    }
+}

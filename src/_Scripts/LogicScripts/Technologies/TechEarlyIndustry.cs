@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechEarlyIndustry : Technology
+{
+    public TechEarlyIndustry():base()
+    {
+        
+    }
+}

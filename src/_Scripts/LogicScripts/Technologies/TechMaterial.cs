@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechMaterial : Technology
+{
+    public TechMaterial():base()
+    {
+        
+    }
+}

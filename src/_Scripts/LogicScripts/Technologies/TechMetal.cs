@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechMetal : Technology
+{
+    public TechMetal():base()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechMilitaryEdTraining : Technology
+{
+    public TechMilitaryEdTraining():base()
+    {
+        
+    }
+}

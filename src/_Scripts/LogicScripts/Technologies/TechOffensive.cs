@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechOffensive : Technology
+{
+    public TechOffensive():base()
+    {
+        
+    }
+}

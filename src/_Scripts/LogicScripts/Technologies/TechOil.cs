@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechOil : Technology
+{
+    public TechOil():base()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TechSupplySystem : Technology
+{
+    public TechSupplySystem():base()
+    {
+        
+    }
+}

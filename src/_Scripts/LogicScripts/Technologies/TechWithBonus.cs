@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TechWithBonus : MonoBehaviour
+{
+    public float Bonus;
+    
+    public TechWithBonus()
+    {
+        
+    }
+}
