@@ -171,7 +171,7 @@ public class PopupNewGame : PopupGeneral
 		MainCamera.Instance.GetComponent<CamTouchScrolling>().DetectBounds();
 		WorldController.Instance.CenterCamera(Loader.Instance.PreviewCameraObj);
 		Loader.Instance.PreviewCameraObj.orthographicSize = 5f;
-		WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodeNationPicking, null, OnlyMapdata: false);
+		WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodeNationPicking, null, showTooltip: false);
 		Can_Popups_Code.ClosePopupLoading();
 		PreviewCamera.Instance.UpdateMipmaps();
 		PreviewCamera.Instance.DetectBounds();
@@ -191,8 +191,8 @@ public class PopupNewGame : PopupGeneral
 		Panel_Mapmode_Code.Instance.gameObject.SetActive(value: true);
 		Can_Game_UI_Code.Instance.PanelRound.SetActive(value: true);
 		Can_Game_UI_Code.Instance.UpdateRoundPanel();
-		WorldController.Instance.SwitchEcoView(switchTo: false, null);
-		WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodePolitical, null, OnlyMapdata: false);
+		WorldController.Instance.SwitchEcoView(on: false, null);
+		WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodePolitical, null, showTooltip: false);
 		WorldController.Instance.CenterCameraOn(MainCamera.CameraInstance, selectedNation);
 		foreach (Province item in WorldController.Instance.Provinces)
 		{
@@ -230,8 +230,8 @@ public class PopupNewGame : PopupGeneral
 			{
 				InfoPanelPickedImage.color = Color.white;
 			}
-			WorldController.Instance.SwitchEcoView(switchTo: false, null);
-			WorldController.Instance.SwitchEcoView(switchTo: true, selected);
+			WorldController.Instance.SwitchEcoView(on: false, null);
+			WorldController.Instance.SwitchEcoView(on: true, selected);
 		}
 		else
 		{
@@ -239,7 +239,7 @@ public class PopupNewGame : PopupGeneral
 			InfoPanelPick.SetActive(value: true);
 			if ((bool)WorldController.Instance)
 			{
-				WorldController.Instance.SwitchEcoView(switchTo: false, null);
+				WorldController.Instance.SwitchEcoView(on: false, null);
 			}
 		}
 	}
@@ -277,7 +277,7 @@ public class PopupNewGame : PopupGeneral
 				WorldController.Instance.SetupWorld(entry);
 				WorldController.Instance.CenterCamera(Loader.Instance.PreviewCameraObj);
 				Loader.Instance.PreviewCameraObj.orthographicSize = 10f;
-				WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodeNationPicking, null, OnlyMapdata: false);
+				WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodeNationPicking, null, showTooltip: false);
 				if ((Player.Instance.Demo_Mode && entry.InDemoAvailable) || !Player.Instance.Demo_Mode)
 				{
 					TxtDescription.text = entry.Description;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AIIndustry : AIAbstract
+{
+	public float GetNextSuppliesIP()
+	{
+		throw new System.NotImplementedException("AI (AIIndustry.GetNextSuppliesIP)");
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PopupIndustry : PopupGeneral
+{
+    public void Show(Nation nation)
+    {
+        throw new System.NotImplementedException("Industry (PopupIndustry.Show)");
+    }
+}

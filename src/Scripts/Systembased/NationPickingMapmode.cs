@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// The map of the new-game preview; a click picks the nation that owns the province.
+/// </summary>
+public class NationPickingMapmode : Mapmode
+{
+    public override void OnProvinceClick(Province clicked)
+    {
+        if (PopupNewGame.Instance != null)
+        {
+            PopupNewGame.Instance.OnNationSelect(clicked.OwnedBy);
+        }
+    }
+}
