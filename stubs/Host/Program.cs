@@ -1,11 +1,17 @@
-// Stand-in for Unity's player executable: loads the main scene and runs frames (commands come with the host console).
-using UnityEngine;
+// Stand-in for Unity's player executable: loads the main scene, then reads one command a line from standard input.
+using System;
 
 public static class Program
 {
     public static void Main(string[] args)
     {
-        MainScene.Load();
-        Engine.RunFrame();
+        Console.OutputEncoding = System.Text.Encoding.UTF8;
+        HostConsole host = new HostConsole(args.Length > 0 ? int.Parse(args[0]) : Environment.TickCount);
+        Console.Write(host.Execute("screen"));
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            Console.Write(host.Execute(line));
+        }
     }
 }
