@@ -53,11 +53,6 @@
      void Zooming()
      {
          var prevSize = CameraInstance.orthographicSize;
-         if (Input.mouseScrollDelta.magnitude > 0)
-         {
-             CameraInstance.orthographicSize -= Input.mouseScrollDelta.y;
-             CameraInstance.orthographicSize = Mathf.Clamp(CameraInstance.orthographicSize, 1.5f, 10);
-         }
 
          // Pinch to zoom for touch screens
          if (Input.touchCount >= 2 && zooming == false)

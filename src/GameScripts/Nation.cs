@@ -106,16 +106,63 @@ public class Nation : MonoBehaviour
     /// </summary>
     public void UpdateNationalResources()
     {
-        throw new System.NotImplementedException("Nation economy (UpdateNationalResources)");
+        foreach (GameObject item in new GameObject[] { this.ResourceIndustry, this.ResourceMetal, this.ResourceOil, this.ResourceMaterial, this.ResourceMoney, this.ResourceManpower })
+        {
+            this.UpdateNationalResourceAmount(item.GetComponent<Resource>().ResourceName);
+        }
     }
 
     public void UpdateNationalResourceAmount(string resourceName)
     {
-        throw new System.NotImplementedException("Nation economy (UpdateNationalResourceAmount)");
+        // The sum over the provinces that the nation owns and controls, times the technologies' factors: the industry points
+        // as the amount, the others as the production per round, less their costs per round (research, oil supplies).
+        Resource resource = this.GetResourceByName(resourceName);
+        float sum = 0;
+        foreach (Province province in WorldController.Instance.GetOwnedAndControlledProvinces(this))
+        {
+            foreach (Resource item in province.AllResources)
+            {
+                if (item.ResourceName == resourceName)
+                {
+                    sum += resource.Industry ? item.Amount : item.ProductionPerRound;
+                }
+            }
+        }
+        if (resource.Industry)
+        {
+            resource.Amount = sum * (1 + this.Research.GetBonus<TechEarlyIndustry>() + this.Research.GetBonus<TechAdvancedIndustry>());
+        }
+        else if (resource.Metal)
+        {
+            resource.ProductionPerRound = sum * (1 + this.Research.GetBonus<TechMetal>());
+        }
+        else if (resource.Oil)
+        {
+            resource.ProductionPerRound = sum * (1 + this.Research.GetBonus<TechOil>()) - this.Industry.GetOilSuppliesIP();
+        }
+        else if (resource.Material)
+        {
+            resource.ProductionPerRound = sum * (1 + this.Research.GetBonus<TechMaterial>());
+        }
+        else if (resource.Money)
+        {
+            resource.ProductionPerRound = sum - this.Research.GetFinalCosts();
+        }
+        else
+        {
+            resource.ProductionPerRound = sum;
+        }
     }
 
     public void DoNextRound()
     {
-        throw new System.NotImplementedException("Nation economy (DoNextRound)");
+        // The resources grow by their production, then the builds and the research go on.
+        this.UpdateNationalResources();
+        foreach (GameObject item in new GameObject[] { this.ResourceMetal, this.ResourceOil, this.ResourceMaterial, this.ResourceMoney, this.ResourceManpower })
+        {
+            item.GetComponent<Resource>().IncreaseAmount();
+        }
+        this.Production.DoNextRound();
+        this.Research.DoNextRound();
     }
 }

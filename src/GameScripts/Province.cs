@@ -25,6 +25,11 @@ public class Province : MonoBehaviour
     /// </summary>
     public int ScaleLevel;
 
+    /// <summary>
+    /// Water that touches land (WorldGenerator.DetectBeaches).
+    /// </summary>
+    public bool Coast;
+
     private bool fogged;
     private bool selected;
     private Color color = Color.white;
@@ -198,23 +203,86 @@ public class Province : MonoBehaviour
         this.UpdateColor();
     }
 
+    /// <summary>
+    /// The owner's colour (white without owner), water in its own blue (lighter on the coast); darker where fogged.
+    /// </summary>
     public void UpdateColor()
     {
-        throw new System.NotImplementedException("Province colour (world generation)");
+        Color shown = !this.Terrain.Water ? this.color : this.Coast ? new Color(0.45f, 0.65f, 0.95f) : new Color(0.2f, 0.4f, 0.8f);
+        this.SpriteRenderer.color = this.Fogged ? Color.Lerp(shown, Color.black, 0.5f) : shown;
     }
 
+    /// <summary>
+    /// A corps at war with the controller takes the province when no corps of the controller or its allies is left in it.
+    /// </summary>
     public void UpdateControllingNation()
     {
-        throw new System.NotImplementedException("Province controller (military)");
+        Nation taker = null;
+        foreach (Corps corps in this.GetCorpsArray())
+        {
+            if (corps.OwnedBy == this.ControlledBy || corps.OwnedBy.Diplomacy.HasActive<ContractAlliance>(corps.OwnedBy, this.ControlledBy))
+            {
+                return;
+            }
+            if (!this.Terrain.Water && (this.ControlledBy == null || MilitaryController.Instance.AtWar(corps.OwnedBy, this.ControlledBy)))
+            {
+                taker = corps.OwnedBy;
+            }
+        }
+        if (taker != null)
+        {
+            WorldController.Instance.SetProvinceController(this, taker);
+        }
     }
 
+    /// <summary>
+    /// Shows one army symbol with all divisions on the province, none where it is fogged.
+    /// </summary>
     public void UpdateArmySymbol()
     {
-        throw new System.NotImplementedException("Province army symbol (military)");
+        Corps[] corpsArray = this.GetCorpsArray();
+        int divisions = 0;
+        foreach (Corps corps in corpsArray)
+        {
+            divisions += corps.Divisions.Count;
+        }
+        for (int i = 0; i < corpsArray.Length; i++)
+        {
+            corpsArray[i].ArmySymbol.gameObject.SetActive(i == 0 && !this.Fogged);
+            if (i == 0)
+            {
+                corpsArray[i].ArmySymbol.UpdateData();
+                corpsArray[i].ArmySymbol.SetText(divisions.ToString());
+            }
+        }
     }
 
+    /// <summary>
+    /// A border piece on the edge to each neighbour of another owner: black between two nations (drawn by the lower
+    /// province of the two), grey towards water and land without owner.
+    /// </summary>
     public void GetBorderPositions(out List<Vector2> positions, out List<Vector3> rotations, out List<Vector3> scales, out List<Color> colors)
     {
-        throw new System.NotImplementedException("Province borders (world generation)");
+        positions = new List<Vector2>();
+        rotations = new List<Vector3>();
+        scales = new List<Vector3>();
+        colors = new List<Color>();
+        float width = WorldController.Instance.Width * 0.5f;
+        foreach (Province neighbour in this.Neighbours)
+        {
+            Vector2 delta = neighbour.transform.position - this.transform.position;
+            if (this.OwnedBy == null || neighbour.OwnedBy == this.OwnedBy || (neighbour.OwnedBy != null && (delta.y < 0 || (delta.y == 0 && delta.x < 0))))
+            {
+                continue;
+            }
+            if (System.Math.Abs(delta.x) > width / 2)
+            {
+                delta.x -= System.Math.Sign(delta.x) * width;
+            }
+            positions.Add(delta / 2);
+            rotations.Add(new Vector3(0, 0, (float)(System.Math.Atan2(delta.y, delta.x) * 180 / System.Math.PI) + 90));
+            scales.Add(new Vector3(0.3f, 0.04f, 1));
+            colors.Add(neighbour.OwnedBy != null ? Color.black : new Color(0.3f, 0.3f, 0.3f));
+        }
     }
 }

@@ -117,10 +117,12 @@ public class WorldController : MonoBehaviour, XMLManageable
         this.MapmodeDiplomacy = Instantiate(this.MapmodeDiplomacy);
         this.MapmodePlacing = Instantiate(this.MapmodePlacing);
         this.MapmodeNationPicking = Instantiate(this.MapmodeNationPicking);
+        this.MapmodeICBM = Instantiate(this.MapmodeICBM);
         this.MapmodePolitical.transform.SetParent(this.transform);
         this.MapmodeDiplomacy.transform.SetParent(this.transform);
         this.MapmodePlacing.transform.SetParent(this.transform);
         this.MapmodeNationPicking.transform.SetParent(this.transform);
+        this.MapmodeICBM.transform.SetParent(this.transform);
         this.NationsControlledProvinces = new Dictionary<Nation, HashSet<Province>>();
         this.NationsOwnedProvinces = new Dictionary<Nation, HashSet<Province>>();
         this.InfoMessages = new List<InfoMessage>();

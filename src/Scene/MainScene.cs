@@ -605,7 +605,8 @@ public partial class MainScene
         command.PanelTable = MakeUI("PanelTable", root, 0, 40, 500, 380);
         command.PrefabOrderEntry = MakeUI("OrderEntry", command.PanelTable.transform, 0, 0, 400, 30, typeof(Image), typeof(Button), typeof(OrderEntry));
         OrderEntry orderEntry = command.PrefabOrderEntry.GetComponent<OrderEntry>();
-        orderEntry.Title = MakeText("Text", orderEntry.transform, 0, 0, string.Empty, 400);
+        orderEntry.Title = MakeText("Text", orderEntry.transform, 0, 0, string.Empty, 340);
+        orderEntry.TargetFlag = MakeImage("TargetFlag", orderEntry.transform, 180, 0, 40, 30);
         orderEntry.GetComponent<Button>().onClick.AddListener(orderEntry.Entry_Click);
 
         command.PanelCreation = MakeUI("PanelCreation", root, 0, 40, 500, 380);

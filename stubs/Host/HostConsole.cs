@@ -73,6 +73,9 @@ public class HostConsole
         return output + Diff(before, this.ScreenLines());
     }
 
+    /// <summary>
+    /// Runs frames until nothing is due, and one more, as the screen keeps being drawn.
+    /// </summary>
     public void RunUntilIdle()
     {
         Engine.RunFrame();
@@ -80,6 +83,7 @@ public class HostConsole
         {
             Engine.RunFrame();
         }
+        Engine.RunFrame();
     }
 
     private void RunFrames(int frames)

@@ -68,8 +68,8 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // True while a coroutine runs, a one-shot Invoke waits, or a Destroy waits for the end of the frame.
-        // (InvokeRepeating never ends, so it does not count.)
+        // True while a coroutine runs, a one-shot Invoke is due by the next frame, or a Destroy waits for the end of
+        // the frame. (InvokeRepeating never ends, so it does not count.)
         public static bool HasPendingWork
         {
             get
@@ -83,7 +83,7 @@ namespace UnityEngine
                 }
                 foreach (InvokeEntry e in s_Invokes)
                 {
-                    if (e.Rate < 0 && !e.Owner.m_Destroyed)
+                    if (e.Rate < 0 && !e.Owner.m_Destroyed && e.Due <= Now + 1.0 / 30)
                     {
                         return true;
                     }

@@ -7,6 +7,37 @@ public class DiplomacyMapmode : Mapmode
 {
     public override void Activate(Nation viewer)
     {
-        throw new System.NotImplementedException("Map views (DiplomacyMapmode.Activate)");
+        base.Activate(viewer);
+
+        foreach (Province prov in WorldController.Instance.Provinces)
+        {
+            Nation other = prov.OwnedBy;
+            if (other == null)
+            {
+                continue;
+            }
+            Color color;
+            if (other == viewer)
+            {
+                color = new Color(0.2f, 0.4f, 1f);
+            }
+            else if (viewer.Diplomacy.HasActive<ContractWar>(viewer, other))
+            {
+                color = new Color(0.3f, 0f, 0f);
+            }
+            else if (viewer.Diplomacy.HasActive<ContractAlliance>(viewer, other))
+            {
+                color = new Color(0f, 0.9f, 0.9f);
+            }
+            else if (viewer.Diplomacy.HasActive<ContractNonAggression>(viewer, other))
+            {
+                color = new Color(0.9f, 0.5f, 1f);
+            }
+            else
+            {
+                color = Color.Lerp(Color.red, new Color(0f, 1f, 0f), (RelationController.Instance.GetRelation(viewer, other) + 100) / 200);
+            }
+            prov.SpriteRenderer.color = prov.Fogged ? Color.Lerp(color, Color.black, 0.5f) : color;
+        }
     }
 }

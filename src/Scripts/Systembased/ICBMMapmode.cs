@@ -7,6 +7,13 @@ public class ICBMMapmode : Mapmode
 {
     public override void OnProvinceClick(Province clicked)
     {
-        throw new System.NotImplementedException("Military (ICBMMapmode.OnProvinceClick)");
+        Nation nation = Player.Instance.Controlling;
+        if (MainCamera.Instance.GetComponent<CamTouchScrolling>().CurrentScrollDistance > 0.25f || nation.Production.ReadyICBMs == 0)
+        {
+            return;
+        }
+        nation.Production.ReadyICBMs--;
+        WorldController.Instance.CreateICBMIcon(clicked);
+        WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodePolitical, nation);
     }
 }

@@ -11,6 +11,16 @@ public class TechGridElement : MonoBehaviour
     public bool Selected;
     public bool dirty;
 
+    /// <summary>
+    /// The caption: name, level, locked or being researched, a mark when selected; locked ones are half transparent.
+    /// </summary>
+    void Update()
+    {
+        Technology tech = this.LinkedTechnology;
+        this.Title.text = (this.Selected ? "> " : string.Empty) + tech.TechName + " " + tech.Level + "/" + tech.MaxLevel + (tech.Locked ? " (锁定)" : tech.Active ? " (研究中: " + tech.TimeLeft + " 回合)" : string.Empty);
+        this.GetComponent<Image>().color = new Color(1, 1, 1, tech.Locked ? 0.5f : 1);
+    }
+
     public void Element_Click()
     {
         PopupResearch.Instance.Tech_Click(this);

@@ -7,9 +7,10 @@ public class MarketOffer : MonoBehaviour
     public Resource WannaHave;
     public float MaxUnits;
     public float CostsPerUnit;
+    public int Age;
 
     public int GetAgeInRounds()
     {
-        throw new System.NotImplementedException("Market (GetAgeInRounds)");
+        return this.Age;
     }
 }

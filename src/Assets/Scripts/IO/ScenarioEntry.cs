@@ -23,7 +23,11 @@ public class ScenarioEntry : MonoBehaviour
     public bool Selected
     {
         get { return this.selected; }
-        set { this.selected = value; }
+        set
+        {
+            this.selected = value;
+            this.GetComponent<Image>().color = value ? new Color(1f, 0.85f, 0.4f) : Color.white;
+        }
     }
 
     public void Entry_Click()
@@ -33,11 +37,24 @@ public class ScenarioEntry : MonoBehaviour
 
     public void ParseFromXML(XmlElement element)
     {
-        throw new System.NotImplementedException("Scenario world (ScenarioEntry.ParseFromXML)");
+        this.element = element;
+        this.ScenarioName = element.GetAttribute("name");
+        this.Description = element.GetAttribute("description");
+        this.NationsMapFile = element.GetAttribute("nationsMap");
+        this.TerrainMapFile = element.GetAttribute("terrainMap");
+        this.CompressMapFile = element.GetAttribute("compressMap");
+        this.WorldEffect = element.GetAttribute("worldEffect") == "true";
+        this.InDemoAvailable = element.GetAttribute("inDemo") == "true";
+        this.Title.text = this.ScenarioName;
     }
 
     public List<XmlElement> GetNationsXMLElements()
     {
-        throw new System.NotImplementedException("Scenario world (ScenarioEntry.GetNationsXMLElements)");
+        List<XmlElement> result = new List<XmlElement>();
+        foreach (XmlElement nation in this.element.GetElementsByTagName("nation"))
+        {
+            result.Add(nation);
+        }
+        return result;
     }
 }

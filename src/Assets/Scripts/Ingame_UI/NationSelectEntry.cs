@@ -1,13 +1,18 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A nation, shown by its flag, in the command popup's list of targets; a click picks it.
+/// </summary>
 public class NationSelectEntry : MonoBehaviour
 {
     private Nation nation;
 
     public void SetNation(Nation nation)
     {
-        throw new System.NotImplementedException("Strategic orders (NationSelectEntry.SetNation)");
+        this.nation = nation;
+        this.GetComponent<Image>().sprite = nation.Flag;
+        this.GetComponent<Image>().color = nation.HasRealFlag ? Color.white : nation.NationColor;
     }
 
     public void Entry_Click()

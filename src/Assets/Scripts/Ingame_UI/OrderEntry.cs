@@ -1,16 +1,28 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A strategic order in the command popup's list; a click selects it.
+/// </summary>
 public class OrderEntry : MonoBehaviour
 {
     public Text Title;
+    public Image TargetFlag;
     public bool Selected;
 
     private StrategicOrder order;
 
     public void SetOrder(StrategicOrder order)
     {
-        throw new System.NotImplementedException("Strategic orders (OrderEntry.SetOrder)");
+        this.order = order;
+        this.Title.text = order.GetName();
+        this.TargetFlag.gameObject.SetActive(order.Target != null);
+        if (order.Target != null)
+        {
+            this.TargetFlag.sprite = order.Target.Flag;
+            this.TargetFlag.color = order.Target.HasRealFlag ? Color.white : order.Target.NationColor;
+        }
+        this.GetComponent<Image>().enabled = false;
     }
 
     public void Entry_Click()

@@ -42,4 +42,14 @@ public class Panel_Mapmode_Code : MonoBehaviour
     {
         Panel_Controlmenu.Instance.gameObject.SetActive(!Panel_Controlmenu.Instance.gameObject.activeSelf);
     }
+
+    public void Placing_Click()
+    {
+        WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodePlacing, Player.Instance.Controlling, true);
+    }
+
+    public void ICBM_Click()
+    {
+        WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodeICBM, Player.Instance.Controlling, true);
+    }
 }

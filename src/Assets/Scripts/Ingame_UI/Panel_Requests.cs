@@ -2,37 +2,75 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The offers from other nations that the player has not answered yet, one entry (the sender's flag) each.
+/// </summary>
 public class Panel_Requests : MonoBehaviour
 {
     public static Panel_Requests Instance;
+    /// <summary>
+    /// The inactive entry template; the entries are cloned beside it.
+    /// </summary>
+    public RequestEntry PrefabEntry;
+
+    private List<RequestEntry> entries = new List<RequestEntry>();
 
     void Awake()
     {
         Instance = this;
+        this.gameObject.SetActive(false);
     }
 
     public void CreateEntry(DiplomaticMessage message)
     {
-        throw new System.NotImplementedException("Diplomacy (Panel_Requests.CreateEntry)");
+        RequestEntry entry = Instantiate(this.PrefabEntry.gameObject).GetComponent<RequestEntry>();
+        entry.transform.SetParent(this.PrefabEntry.transform.parent, false);
+        entry.transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * this.entries.Count, 0);
+        entry.LinkedMessage = message;
+        Image flag = entry.transform.Find("Flag").GetComponent<Image>();
+        flag.sprite = message.Sender.Flag;
+        flag.color = message.Sender.HasRealFlag ? Color.white : message.Sender.NationColor;
+        entry.transform.Find("Text").GetComponent<Text>().text = message.RelatedContract.ContractName;
+        entry.gameObject.SetActive(true);
+        this.entries.Add(entry);
     }
 
     public List<RequestEntry> GetShownRequests()
     {
-        throw new System.NotImplementedException("Diplomacy (Panel_Requests.GetShownRequests)");
+        return new List<RequestEntry>(this.entries);
     }
 
     public void ClearMessageEntries()
     {
-        throw new System.NotImplementedException("Diplomacy (Panel_Requests.ClearMessageEntries)");
+        foreach (RequestEntry entry in this.entries)
+        {
+            Destroy(entry.gameObject);
+        }
+        this.entries.Clear();
+        this.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Removes the entries of answered offers and of contracts that have ended.
+    /// </summary>
     public void ClearObsolete()
     {
-        throw new System.NotImplementedException("Diplomacy (Panel_Requests.ClearObsolete)");
+        foreach (RequestEntry entry in this.GetShownRequests())
+        {
+            if (entry.LinkedMessage.AlreadyProcessed || entry.LinkedMessage.RelatedContract == null || entry.LinkedMessage.RelatedContract.Initiator == null)
+            {
+                Destroy(entry.gameObject);
+                this.entries.Remove(entry);
+            }
+        }
+        if (this.entries.Count == 0)
+        {
+            this.gameObject.SetActive(false);
+        }
     }
 
     public void Clear()
     {
-        throw new System.NotImplementedException("Diplomacy (Panel_Requests.Clear)");
+        this.ClearMessageEntries();
     }
 }

@@ -6,13 +6,19 @@ using UnityEngine.UI;
 /// </summary>
 public class ArmySymbol : MonoBehaviour
 {
+    public Text Text;
+    public Image Flag;
+
     public void SetText(string text)
     {
-        throw new System.NotImplementedException("Military (ArmySymbol.SetText)");
+        this.Text.text = text;
     }
 
     public void UpdateData()
     {
-        throw new System.NotImplementedException("Military (ArmySymbol.UpdateData)");
+        Corps corps = this.transform.parent.GetComponent<Corps>();
+        this.Text.text = corps.Divisions.Count.ToString();
+        this.Flag.sprite = corps.OwnedBy.Flag;
+        this.Flag.color = corps.OwnedBy.HasRealFlag ? Color.white : corps.OwnedBy.NationColor;
     }
 }

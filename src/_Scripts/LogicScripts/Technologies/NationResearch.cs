@@ -10,37 +10,46 @@ public class NationResearch : MonoBehaviour
 
     public float OffensiveFactor
     {
-        get { throw new System.NotImplementedException("Research (OffensiveFactor)"); }
+        get { return 1 + this.GetBonus<TechOffensive>(); }
     }
 
     public float DefensiveFactor
     {
-        get { throw new System.NotImplementedException("Research (DefensiveFactor)"); }
+        get { return 1 + this.GetBonus<TechDefensive>() + this.GetBonus<TechCamouflage>(); }
     }
 
     public float InfOrgFactor
     {
-        get { throw new System.NotImplementedException("Research (InfOrgFactor)"); }
+        get { return 1 + this.GetBonus<TechMilitaryEdTraining>(); }
     }
 
     public float BonusDefForest
     {
-        get { throw new System.NotImplementedException("Research (BonusDefForest)"); }
+        get { return this.GetBonus<TechDefForest>(); }
     }
 
     public float BonusDefPlane
     {
-        get { throw new System.NotImplementedException("Research (BonusDefPlane)"); }
+        get { return this.GetBonus<TechDefPlane>(); }
     }
 
     public float BonusDefMountains
     {
-        get { throw new System.NotImplementedException("Research (BonusDefMountains)"); }
+        get { return this.GetBonus<TechDefMountains>(); }
     }
 
     public float BonusDefDesert
     {
-        get { throw new System.NotImplementedException("Research (BonusDefDesert)"); }
+        get { return this.GetBonus<TechDefDesert>(); }
+    }
+
+    /// <summary>
+    /// The bonus that the technology's levels give: its level times the bonus of one level.
+    /// </summary>
+    public float GetBonus<T>() where T : Technology
+    {
+        T tech = this.GetTech<T>();
+        return tech.Level * tech.GetComponent<TechWithBonus>().Bonus;
     }
 
     public T GetTech<T>() where T : Technology
@@ -72,8 +81,49 @@ public class NationResearch : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// The money that the technologies being researched cost per round.
+    /// </summary>
     public float GetFinalCosts()
     {
-        throw new System.NotImplementedException("Research (GetFinalCosts)");
+        float costs = 0;
+        foreach (GameObject item in this.Technologies)
+        {
+            Technology tech = item.GetComponent<Technology>();
+            if (tech.Active)
+            {
+                costs += tech.MoneyCostsPerRound;
+            }
+        }
+        return costs;
+    }
+
+    void Start()
+    {
+        foreach (GameObject item in this.Technologies)
+        {
+            item.GetComponent<Technology>().Init();
+        }
+    }
+
+    /// <summary>
+    /// Unlocks the technologies whose prerequisites are met, then researches the active ones; a level reached takes effect.
+    /// </summary>
+    public void DoNextRound()
+    {
+        foreach (GameObject item in this.Technologies)
+        {
+            item.GetComponent<Technology>().UpdateLockedState();
+        }
+        foreach (GameObject item in this.Technologies)
+        {
+            Technology tech = item.GetComponent<Technology>();
+            int level = tech.Level;
+            tech.DoNextRound();
+            if (tech.Level > level)
+            {
+                tech.ActivateEffects();
+            }
+        }
     }
 }

@@ -1,0 +1,272 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MilitaryTests
+{
+    private static WorldController World
+    {
+        get { return WorldController.Instance; }
+    }
+
+    /// <summary>
+    /// Divisions as production finishes them: placeable, for the player through the placing mapmode.
+    /// </summary>
+    private static Corps Place(HostConsole host, Nation nation, Province province, int divisions)
+    {
+        for (int i = 0; i < divisions; i++)
+        {
+            GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
+            division.transform.SetParent(nation.Production.transform);
+            nation.Production.PlacableDivisions.Add(division);
+        }
+        if (nation != Player.Instance.Controlling)
+        {
+            return MilitaryController.Instance.CreateCorps(province, nation, nation.Production.PlacableDivisions.ConvertAll(d => d.GetComponent<Division>()));
+        }
+        host.Execute("click BtnPlacing");
+        Play.Tap(host, province);
+        return province.GetCorpsArray().Last();
+    }
+
+    private static Province Border(Nation me, out Nation foe)
+    {
+        Province land = World.GetOwnedProvinces(me).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water));
+        foe = land.Neighbours.First(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water).OwnedBy;
+        return land;
+    }
+
+    [Fact]
+    public void TheTurnButtonEndsTheRound()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Play.NextRound(host);
+        Assert.Equal(1, World.Round);
+        Assert.True(Panel_Mapmode_Code.Instance.TurnButton.interactable);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void TappedCorpsMoveAlongTheirWaypointsOneProvinceARoundOntoWaterAndBack()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province land = World.GetOwnedProvinces(me).First(p => p.Neighbours.Any(n => n.Terrain.Water));
+        Province water = land.Neighbours.First(n => n.Terrain.Water);
+        Corps corps = Place(host, me, land, 1);
+        Assert.Equal(World.MapmodePolitical, World.CurrentMapmode);
+        Assert.Empty(me.Production.PlacableDivisions);
+
+        Assert.Contains("CorpsEntry(Clone)] [已选] 组织 30/30; 步兵 30/30", Play.Tap(host, land));
+        Play.Tap(host, water);
+        Assert.True(World.ContainerWaypoints.transform.childCount > 0);
+        Play.NextRound(host);
+        Assert.Equal(water, corps.GetPlace());
+        Assert.Equal(50, corps.Divisions[0].MaxOrganisation);
+
+        Pathfinder.InitializeMap(me);
+        Province target = World.GetOwnedProvinces(me).First(p => Pathfinder.GetPath(water, p).Count == 3);
+        Province step = Pathfinder.GetPath(water, target)[1];
+        Play.Tap(host, water);
+        Play.Tap(host, target);
+        Play.NextRound(host);
+        Assert.Equal(step, corps.GetPlace());
+        Play.NextRound(host);
+        Assert.Equal(target, corps.GetPlace());
+        Assert.Equal(30, corps.Divisions[0].MaxOrganisation);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void AnAttackFightsOverRoundsUntilTheProvinceIsTaken()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province land = Border(me, out Nation foe);
+        Province target = land.Neighbours.First(n => n.OwnedBy == foe && !n.Terrain.Water);
+        Corps mine = Place(host, me, land, 3);
+        Corps theirs = Place(host, foe, target, 1);
+        theirs.Divisions[0].Organisation = 2;
+        WorldSettings.Instance.AI_Enabled = false;
+        host.Execute("click BtnMenu");
+        host.Execute("click Panel_Controlmenu/BtnDiplomacy");
+        host.Execute("click NationList/Nation" + World.Nations.IndexOf(foe));
+        host.Execute("click BtnSendContractWar");
+        host.Execute("click PopupDiplomacy(Clone)/BtnClose");
+
+        Play.Tap(host, land);
+        Play.Tap(host, target);
+        Play.NextRound(host);
+        Battle battle = MilitaryController.Instance.Battles.Single();
+        Assert.Equal(land, mine.GetPlace());
+        Assert.Contains(theirs, battle.Defenders);
+        Assert.Equal(2, battle.Emitters.Count);
+        for (int round = 0; round < 10 && target.ControlledBy != me; round++)
+        {
+            Play.NextRound(host);
+        }
+        Assert.Equal(me, target.ControlledBy);
+        Assert.Equal(target, mine.GetPlace());
+        Assert.True(theirs == null || theirs.GetPlace() != target);
+        Assert.Empty(MilitaryController.Instance.Battles);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void SplittingMovesTheChosenDivisionsToANewCorps()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province land = World.GetOwnedProvinces(me).First();
+        Corps corps = Place(host, me, land, 2);
+        Play.Tap(host, land);
+        host.Execute("click CorpsEntry(Clone)/BtnSplit");
+        host.Execute("click ListCurrentCorps/DivisionEntry(Clone)");
+        string screen = host.Execute("click PopupSplitCorps(Clone)/BtnSplit");
+        Assert.Equal(2, land.CountCorpsOf(me));
+        Assert.All(land.GetCorpsArray(), c => Assert.Single(c.Divisions));
+        Assert.Contains("CorpsEntry(Clone)] 组织 30/30; 步兵 30/30", screen);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void WhenTheOthersLoseTheirLastProvinceTheyAreDeletedAndTheWinnerSeesTheStatistics()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Nation foe = World.Nations.First(n => n != me);
+        Corps theirs = Place(host, foe, World.GetOwnedProvinces(foe).First(), 1);
+        foreach (Province province in World.Provinces.Where(p => p.OwnedBy != null && p.OwnedBy != me).ToList())
+        {
+            World.SetProvinceOwner(province, me);
+        }
+        Assert.Contains("Content: 恭喜! /  / 你赢得了世界的统治!", Play.NextRound(host));
+        Assert.Equal(new[] { me }, World.Nations);
+        Assert.True(theirs == null);
+        string stats = host.Execute("click PopupInfo(Clone)/BtnOK");
+        Assert.Equal(4, stats.Split('\n').Count(line => line.Contains("StatsEntry(Clone)/Text: 评分")));
+        Assert.Contains("BtnNewGame] 新游戏", host.Execute("click PopupStats(Clone)/BtnOK"));
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void ABuiltICBMTargetedOnAProvinceStrikesItsCorpsNextRound()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        WorldSettings.Instance.AI_Enabled = false;
+        TechICBM tech = me.Research.GetTech<TechICBM>();
+        tech.Level = tech.MaxLevel;
+        tech.ActivateEffects();
+        me.Industry.SuppliesShare = 0;
+        host.Execute("click BtnMenu");
+        List<string> options = host.Execute("click BtnProduction").Split('\n').Where(line => line.Contains("BuildOptionList/BuildableIcon(Clone)]")).ToList();
+        host.Execute("click BuildOptionList/BuildableIcon(Clone)#" + (options.FindIndex(line => line.Contains("洲际导弹")) + 1));
+        host.Execute("click BuildButton");
+        host.Execute("click PopupProduction(Clone)/BtnClose");
+        for (int round = 0; round < 8 && me.Production.ReadyICBMs == 0; round++)
+        {
+            Play.NextRound(host);
+        }
+        Assert.Equal(1, me.Production.ReadyICBMs);
+
+        Nation foe = World.Nations.First(n => n != me);
+        Province target = World.GetOwnedProvinces(foe).First();
+        Corps theirs = Place(host, foe, target, 2);
+        host.Execute("click BtnICBM");
+        Play.Tap(host, target);
+        Assert.Equal(0, me.Production.ReadyICBMs);
+        Assert.Equal(1, World.ContainerICBMGfx.transform.childCount);
+        Assert.Equal(World.MapmodePolitical, World.CurrentMapmode);
+        Play.NextRound(host);
+        Assert.True(theirs == null);
+        Assert.Equal(0, World.ContainerICBMGfx.transform.childCount);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void PathsCrossWaterAndEnemyLandButNotTheLandOfNationsAtPeace()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province land = Border(me, out Nation foe);
+        Province far = World.GetOwnedProvinces(foe).Last();
+        Pathfinder.InitializeMap(me);
+        Assert.Empty(Pathfinder.GetPath(land, far));
+        Province sea = World.Provinces.Last(p => p.Terrain.Water);
+        List<Province> path = Pathfinder.GetPath(land, sea);
+        Assert.Equal(land, path[0]);
+        Assert.Equal(sea, path.Last());
+
+        me.Diplomacy.Send(World.PrefabContractWar, foe);
+        Pathfinder.InitializeMap(me);
+        Assert.Equal(me, Pathfinder.GetLastPerspective());
+        path = Pathfinder.GetPath(land, far);
+        Assert.Equal(far, path.Last());
+        Assert.All(path.Skip(1), p => Assert.Contains(path[path.IndexOf(p) - 1], p.Neighbours));
+        Assert.All(path, p => Assert.True(p.OwnedBy == me || p.OwnedBy == foe || p.Terrain.Water));
+    }
+
+    [Fact]
+    public void BeatenCorpsRetreatOrDieAndSurrenderedOnesAmongEnemiesAreTaken()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province land = Border(me, out Nation foe);
+        Province target = land.Neighbours.First(n => n.OwnedBy == foe && !n.Terrain.Water);
+        me.Diplomacy.Send(World.PrefabContractWar, foe);
+        MilitaryController military = MilitaryController.Instance;
+        Corps mine = Place(host, me, land, 1);
+        Corps theirs = Place(host, foe, target, 1);
+        mine.OldPlace = land;
+        mine.transform.SetParent(target.transform);
+        military.CheckForNewBattles();
+        Assert.Equal(land, mine.GetPlace());
+        Assert.Contains(theirs, military.Battles.Single().Defenders);
+
+        mine.Divisions[0].Organisation = 0;
+        military.CheckForRetreats();
+        military.DeleteObsoleteBattles();
+        Assert.Empty(military.Battles);
+        Assert.True(mine.Surrendered);
+        Assert.Contains(mine.GetMoveTarget(), land.Neighbours);
+        Assert.Equal(me, mine.GetMoveTarget().ControlledBy);
+        target.UpdateControllingNation();
+        Assert.Equal(foe, target.ControlledBy);
+
+        mine.transform.SetParent(target.transform);
+        military.ManageSurrenders();
+        Assert.True(mine == null);
+
+        Corps other = Place(host, me, land, 1);
+        other.OldPlace = land;
+        other.transform.SetParent(target.transform);
+        military.CheckForNewBattles();
+        foreach (Province province in target.Neighbours)
+        {
+            World.SetProvinceOwner(province, me);
+            World.SetProvinceController(province, me);
+        }
+        theirs.Divisions[0].Organisation = 0;
+        military.CheckForRetreats();
+        Assert.True(theirs == null);
+        Assert.Empty(World.GetCorpsOf(foe));
+    }
+
+    [Fact]
+    public void ThePlayerLosingHisLastProvinceEndsTheGame()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Nation foe = World.Nations.First(n => n != me);
+        foreach (Province province in World.GetOwnedProvinces(me))
+        {
+            World.SetProvinceOwner(province, foe);
+        }
+        Assert.Contains("Content: 你的国家被消灭了. /  / 游戏结束.", Play.NextRound(host));
+        Assert.DoesNotContain(me, World.Nations);
+        Assert.Contains("StatsEntry(Clone)/Text: 评分", host.Execute("click PopupInfo(Clone)/BtnOK"));
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void MainMenuOpensTheNewGameAndTheScenarios()
+    {
+        HostConsole host = new HostConsole();
+        string menu = host.Execute("screen");
+        Assert.Contains("BtnNewGame] 新游戏", menu);
+        Assert.Contains("BtnScenario] 剧本", menu);
+        Assert.Contains("BtnLoad] 读取游戏", menu);
+        Assert.DoesNotContain("TurnButton", menu);
+
+        Assert.Contains("+ [Can_Popups_Code/PopupNewGame(Clone)/GenerateButtonPanel/BtnGenerate] 生成", host.Execute("click BtnNewGame"));
+        Assert.Contains("+ [Can_Popups_Code/PopupMainmenu(Clone)/BtnNewGame] 新游戏", host.Execute("click BtnBack"));
+
+        string scenarios = host.Execute("click BtnScenario");
+        Assert.Contains("ScenarioPanel/ScenarioList/ScenarioEntry(Clone)", scenarios);
+        Assert.DoesNotContain("BtnGenerate", scenarios);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+}
