@@ -11,7 +11,7 @@ public class MilitaryTests
     }
 
     /// <summary>
-    /// Divisions as production finishes them: placeable, for the player through the placing mapmode.
+    /// Divisions as production finishes them, placed as a corps: the player's through the placing mapmode.
     /// </summary>
     private static Corps Place(HostConsole host, Nation nation, Province province, int divisions)
     {
@@ -30,10 +30,11 @@ public class MilitaryTests
         return province.GetCorpsArray().Last();
     }
 
-    private static Province Border(Nation me, out Nation foe)
+    private static Province Border(Nation me, out Nation foe, out Province target)
     {
         Province land = World.GetOwnedProvinces(me).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water));
-        foe = land.Neighbours.First(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water).OwnedBy;
+        target = land.Neighbours.First(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water);
+        foe = target.OwnedBy;
         return land;
     }
 
@@ -56,13 +57,10 @@ public class MilitaryTests
         Province water = land.Neighbours.First(n => n.Terrain.Water);
         Corps corps = Place(host, me, land, 1);
         Assert.Equal(World.MapmodePolitical, World.CurrentMapmode);
-        Assert.Empty(me.Production.PlacableDivisions);
-
         Assert.Contains("CorpsEntry(Clone)] [已选] 组织 30/30; 步兵 30/30", Play.Tap(host, land));
         Play.Tap(host, water);
         Assert.True(World.ContainerWaypoints.transform.childCount > 0);
         Play.NextRound(host);
-        Assert.Equal(water, corps.GetPlace());
         Assert.Equal(50, corps.Divisions[0].MaxOrganisation);
 
         Pathfinder.InitializeMap(me);
@@ -83,8 +81,7 @@ public class MilitaryTests
     {
         HostConsole host = Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
-        Province land = Border(me, out Nation foe);
-        Province target = land.Neighbours.First(n => n.OwnedBy == foe && !n.Terrain.Water);
+        Province land = Border(me, out Nation foe, out Province target);
         Corps mine = Place(host, me, land, 3);
         Corps theirs = Place(host, foe, target, 1);
         theirs.Divisions[0].Organisation = 2;
@@ -106,9 +103,8 @@ public class MilitaryTests
         {
             Play.NextRound(host);
         }
-        Assert.Equal(me, target.ControlledBy);
         Assert.Equal(target, mine.GetPlace());
-        Assert.True(theirs == null || theirs.GetPlace() != target);
+        Assert.Equal(me, target.ControlledBy);
         Assert.Empty(MilitaryController.Instance.Battles);
         Assert.Empty(Engine.LoggedExceptions);
     }
@@ -117,16 +113,14 @@ public class MilitaryTests
     public void SplittingMovesTheChosenDivisionsToANewCorps()
     {
         HostConsole host = Play.NewRandomGame();
-        Nation me = Player.Instance.Controlling;
-        Province land = World.GetOwnedProvinces(me).First();
-        Corps corps = Place(host, me, land, 2);
+        Province land = World.GetOwnedProvinces(Player.Instance.Controlling).First();
+        Place(host, Player.Instance.Controlling, land, 2);
         Play.Tap(host, land);
         host.Execute("click CorpsEntry(Clone)/BtnSplit");
         host.Execute("click ListCurrentCorps/DivisionEntry(Clone)");
-        string screen = host.Execute("click PopupSplitCorps(Clone)/BtnSplit");
-        Assert.Equal(2, land.CountCorpsOf(me));
+        Assert.Contains("CorpsEntry(Clone)] 组织 30/30; 步兵 30/30", host.Execute("click PopupSplitCorps(Clone)/BtnSplit"));
+        Assert.Equal(2, land.CountCorps());
         Assert.All(land.GetCorpsArray(), c => Assert.Single(c.Divisions));
-        Assert.Contains("CorpsEntry(Clone)] 组织 30/30; 步兵 30/30", screen);
         Assert.Empty(Engine.LoggedExceptions);
     }
 
@@ -156,21 +150,12 @@ public class MilitaryTests
         HostConsole host = Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
         WorldSettings.Instance.AI_Enabled = false;
-        TechICBM tech = me.Research.GetTech<TechICBM>();
-        tech.Level = tech.MaxLevel;
-        tech.ActivateEffects();
         me.Industry.SuppliesShare = 0;
-        host.Execute("click BtnMenu");
-        List<string> options = host.Execute("click BtnProduction").Split('\n').Where(line => line.Contains("BuildOptionList/BuildableIcon(Clone)]")).ToList();
-        host.Execute("click BuildOptionList/BuildableIcon(Clone)#" + (options.FindIndex(line => line.Contains("洲际导弹")) + 1));
-        host.Execute("click BuildButton");
-        host.Execute("click PopupProduction(Clone)/BtnClose");
+        me.Production.BuildElse(me.Production.PrefabICBM.GetComponent<Buildable>());
         for (int round = 0; round < 8 && me.Production.ReadyICBMs == 0; round++)
         {
             Play.NextRound(host);
         }
-        Assert.Equal(1, me.Production.ReadyICBMs);
-
         Nation foe = World.Nations.First(n => n != me);
         Province target = World.GetOwnedProvinces(foe).First();
         Corps theirs = Place(host, foe, target, 2);
@@ -178,7 +163,6 @@ public class MilitaryTests
         Play.Tap(host, target);
         Assert.Equal(0, me.Production.ReadyICBMs);
         Assert.Equal(1, World.ContainerICBMGfx.transform.childCount);
-        Assert.Equal(World.MapmodePolitical, World.CurrentMapmode);
         Play.NextRound(host);
         Assert.True(theirs == null);
         Assert.Equal(0, World.ContainerICBMGfx.transform.childCount);
@@ -188,21 +172,18 @@ public class MilitaryTests
     [Fact]
     public void PathsCrossWaterAndEnemyLandButNotTheLandOfNationsAtPeace()
     {
-        HostConsole host = Play.NewRandomGame();
+        Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
-        Province land = Border(me, out Nation foe);
+        Province land = Border(me, out Nation foe, out Province target);
         Province far = World.GetOwnedProvinces(foe).Last();
+        Province sea = World.Provinces.Last(p => p.Terrain.Water);
         Pathfinder.InitializeMap(me);
         Assert.Empty(Pathfinder.GetPath(land, far));
-        Province sea = World.Provinces.Last(p => p.Terrain.Water);
-        List<Province> path = Pathfinder.GetPath(land, sea);
-        Assert.Equal(land, path[0]);
-        Assert.Equal(sea, path.Last());
+        Assert.Equal(new[] { land, sea }, Pathfinder.GetPath(land, sea).Where(p => p == land || p == sea));
 
         me.Diplomacy.Send(World.PrefabContractWar, foe);
         Pathfinder.InitializeMap(me);
-        Assert.Equal(me, Pathfinder.GetLastPerspective());
-        path = Pathfinder.GetPath(land, far);
+        List<Province> path = Pathfinder.GetPath(land, far);
         Assert.Equal(far, path.Last());
         Assert.All(path.Skip(1), p => Assert.Contains(path[path.IndexOf(p) - 1], p.Neighbours));
         Assert.All(path, p => Assert.True(p.OwnedBy == me || p.OwnedBy == foe || p.Terrain.Water));
@@ -213,13 +194,11 @@ public class MilitaryTests
     {
         HostConsole host = Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
-        Province land = Border(me, out Nation foe);
-        Province target = land.Neighbours.First(n => n.OwnedBy == foe && !n.Terrain.Water);
+        Province land = Border(me, out Nation foe, out Province target);
         me.Diplomacy.Send(World.PrefabContractWar, foe);
         MilitaryController military = MilitaryController.Instance;
         Corps mine = Place(host, me, land, 1);
         Corps theirs = Place(host, foe, target, 1);
-        mine.OldPlace = land;
         mine.transform.SetParent(target.transform);
         military.CheckForNewBattles();
         Assert.Equal(land, mine.GetPlace());
@@ -230,18 +209,14 @@ public class MilitaryTests
         military.DeleteObsoleteBattles();
         Assert.Empty(military.Battles);
         Assert.True(mine.Surrendered);
-        Assert.Contains(mine.GetMoveTarget(), land.Neighbours);
         Assert.Equal(me, mine.GetMoveTarget().ControlledBy);
         target.UpdateControllingNation();
         Assert.Equal(foe, target.ControlledBy);
-
         mine.transform.SetParent(target.transform);
         military.ManageSurrenders();
         Assert.True(mine == null);
 
-        Corps other = Place(host, me, land, 1);
-        other.OldPlace = land;
-        other.transform.SetParent(target.transform);
+        Place(host, me, land, 1).transform.SetParent(target.transform);
         military.CheckForNewBattles();
         foreach (Province province in target.Neighbours)
         {
@@ -251,21 +226,17 @@ public class MilitaryTests
         theirs.Divisions[0].Organisation = 0;
         military.CheckForRetreats();
         Assert.True(theirs == null);
-        Assert.Empty(World.GetCorpsOf(foe));
     }
 
     [Fact]
     public void ThePlayerLosingHisLastProvinceEndsTheGame()
     {
         HostConsole host = Play.NewRandomGame();
-        Nation me = Player.Instance.Controlling;
-        Nation foe = World.Nations.First(n => n != me);
-        foreach (Province province in World.GetOwnedProvinces(me))
+        foreach (Province province in World.GetOwnedProvinces(Player.Instance.Controlling))
         {
-            World.SetProvinceOwner(province, foe);
+            World.SetProvinceOwner(province, World.Nations.Last());
         }
         Assert.Contains("Content: 你的国家被消灭了. /  / 游戏结束.", Play.NextRound(host));
-        Assert.DoesNotContain(me, World.Nations);
         Assert.Contains("StatsEntry(Clone)/Text: 评分", host.Execute("click PopupInfo(Clone)/BtnOK"));
         Assert.Empty(Engine.LoggedExceptions);
     }

@@ -70,6 +70,11 @@ public class HostConsole
             output += e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace + "\n";
         }
         this.RunUntilIdle();
+        if (words[0] == "wheel" || words[0] == "key" || words[0] == "drag")
+        {
+            Camera camera = PreviewCamera.Instance.gameObject.activeInHierarchy ? PreviewCamera.CameraInstance : MainCamera.CameraInstance;
+            output += "相机: " + camera.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture) + " " + camera.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture) + " 大小 " + camera.orthographicSize.ToString("0.00", CultureInfo.InvariantCulture) + "\n";
+        }
         return output + Diff(before, this.ScreenLines());
     }
 
@@ -337,20 +342,27 @@ public class HostConsole
     private string Map()
     {
         Dictionary<long, SpriteRenderer> cells = new Dictionary<long, SpriteRenderer>();
+        Dictionary<long, char> corps = new Dictionary<long, char>();
         int minX = int.MaxValue, maxX = int.MinValue, minY = int.MaxValue, maxY = int.MinValue;
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             foreach (GameObject go in Walk(root.transform))
             {
+                Corps shown = go.GetComponent<Corps>();
+                if (shown != null && shown.ArmySymbol.gameObject.activeInHierarchy && WorldController.Instance.Nations.Contains(shown.OwnedBy))
+                {
+                    corps[((long)Mathf.RoundToInt(shown.transform.parent.position.x / 0.25f) << 32) + (Mathf.RoundToInt(shown.transform.parent.position.y / 0.36f) & 0xffffffffL)] = (char)('0' + WorldController.Instance.Nations.IndexOf(shown.OwnedBy) % 10);
+                }
                 SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
                 if (renderer == null || !renderer.enabled || go.GetComponent<RectTransform>() != null || go.GetComponent<Border>() != null)
                 {
                     continue;
                 }
-                int x = Mathf.RoundToInt(go.transform.position.x / 0.25f);
-                int y = Mathf.RoundToInt(go.transform.position.y / 0.36f);
+                Vector3 position = go.transform.parent != null && go.transform.parent.GetComponent<Province>() != null ? go.transform.parent.position : go.transform.position;
+                int x = Mathf.RoundToInt(position.x / 0.25f);
+                int y = Mathf.RoundToInt(position.y / 0.36f);
                 long key = ((long)x << 32) + (y & 0xffffffffL);
-                bool centred = Math.Abs(go.transform.position.x - x * 0.25f) < 0.06f && Math.Abs(go.transform.position.y - y * 0.36f) < 0.06f;
+                bool centred = Math.Abs(position.x - x * 0.25f) < 0.06f && Math.Abs(position.y - y * 0.36f) < 0.06f;
                 if (go.GetComponent<Province>() == null && (!centred || !cells.ContainsKey(key) || cells[key].sortingOrder > renderer.sortingOrder))
                 {
                     continue;
@@ -391,11 +403,15 @@ public class HostConsole
                     legend.Add(colour, symbol);
                     names.Add(symbol, colour + " " + renderer.gameObject.name.Replace("(Clone)", string.Empty));
                 }
-                map.Append(legend[colour]);
+                map.Append(corps.ContainsKey(key) ? corps[key] : legend[colour]);
             }
             map.Append('\n');
         }
         map.Append("x: ").Append((minX * 0.25f).ToString("0.00", CultureInfo.InvariantCulture)).Append(" .. ").Append((maxX * 0.25f).ToString("0.00", CultureInfo.InvariantCulture)).Append(", 0.25 a column\n");
+        if (corps.Count > 0)
+        {
+            map.Append("0-9 = 军团, 数字 = 外交菜单里国家的编号 (Nation0, Nation1, ...)\n");
+        }
         foreach (KeyValuePair<char, string> entry in names)
         {
             map.Append(entry.Key).Append(" = ").Append(entry.Value).Append('\n');

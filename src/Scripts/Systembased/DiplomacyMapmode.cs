@@ -19,7 +19,7 @@ public class DiplomacyMapmode : Mapmode
             Color color;
             if (other == viewer)
             {
-                color = new Color(0.2f, 0.4f, 1f);
+                color = new Color(1f, 0.85f, 0.2f);
             }
             else if (viewer.Diplomacy.HasActive<ContractWar>(viewer, other))
             {
@@ -27,7 +27,7 @@ public class DiplomacyMapmode : Mapmode
             }
             else if (viewer.Diplomacy.HasActive<ContractAlliance>(viewer, other))
             {
-                color = new Color(0f, 0.9f, 0.9f);
+                color = new Color(0f, 0.8f, 0.8f);
             }
             else if (viewer.Diplomacy.HasActive<ContractNonAggression>(viewer, other))
             {

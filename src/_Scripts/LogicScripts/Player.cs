@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml;
 using UnityEngine;
 
 public class Player : MonoBehaviour
@@ -32,7 +33,10 @@ public class Player : MonoBehaviour
 	{
 		Instance = this;
 		this.Controlling = null;
-		this.Tutorials = new PlayerTutorials();
+		if (this.Tutorials == null)
+		{
+			this.Tutorials = new PlayerTutorials();
+		}
 		this.AutoAccept = new Dictionary<Nation, HashSet<string>>();
 		foreach (StrategicOrder order in this.GetComponents<StrategicOrder>())
 		{
@@ -70,5 +74,36 @@ public class Player : MonoBehaviour
 	public void RemoveNationFromAutoAccept(Nation nation)
 	{
 		this.AutoAccept.Remove(nation);
+	}
+
+	/// <summary>
+	/// The controlling nation, the auto-accepted contracts and the tutorials, for the savegame.
+	/// </summary>
+	public XmlElement GetXMLElement(XmlDocument document)
+	{
+		XmlElement element = document.CreateElement("player");
+		element.SetAttribute("controlling", this.Controlling.GetComponent<UIDContainer>().UID);
+		foreach (KeyValuePair<Nation, HashSet<string>> pair in this.AutoAccept)
+		{
+			foreach (string contractName in pair.Value)
+			{
+				XmlElement accept = document.CreateElement("autoAccept");
+				accept.SetAttribute("nation", pair.Key.GetComponent<UIDContainer>().UID);
+				accept.SetAttribute("contract", contractName);
+				element.AppendChild(accept);
+			}
+		}
+		element.AppendChild(this.Tutorials.GetXMLElement(document));
+		return element;
+	}
+
+	public void ParseFromXML(XmlElement element)
+	{
+		this.Controlling = WorldController.Instance.GetNationByUID(element.GetAttribute("controlling"));
+		foreach (XmlElement accept in element.GetElementsByTagName("autoAccept"))
+		{
+			this.AddContractToAutoAccept(WorldController.Instance.GetNationByUID(accept.GetAttribute("nation")), accept.GetAttribute("contract"));
+		}
+		this.Tutorials.ParseFromXML(element["tutorials"]);
 	}
 }

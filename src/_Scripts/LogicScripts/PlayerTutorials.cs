@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml;
 using UnityEngine;
 
 /// <summary>
@@ -70,6 +71,30 @@ public class PlayerTutorials
 		{
 			HelpAdvice tutorial = this.Tutorials[this.nextTutorial++];
 			Can_Popups_Code.CreatePopupAdvice(tutorial, tutorial.Title);
+		}
+	}
+
+	/// <summary>
+	/// Whether the tutorials are on, the next one and which tutorials and tips are hidden ('1' each, in order), for the savegame.
+	/// </summary>
+	public XmlElement GetXMLElement(XmlDocument document)
+	{
+		XmlElement element = document.CreateElement("tutorials");
+		element.SetAttribute("active", this.Active.ToString());
+		element.SetAttribute("next", this.nextTutorial.ToString());
+		element.SetAttribute("hidden", string.Concat(this.Tutorials.ConvertAll(t => t.Hide ? '1' : '0')) + string.Concat(this.Tips.ConvertAll(t => t.Hide ? '1' : '0')));
+		return element;
+	}
+
+	public void ParseFromXML(XmlElement element)
+	{
+		this.Active = bool.Parse(element.GetAttribute("active"));
+		this.nextTutorial = int.Parse(element.GetAttribute("next"));
+		List<HelpAdvice> all = new List<HelpAdvice>(this.Tutorials);
+		all.AddRange(this.Tips);
+		for (int i = 0; i < all.Count; i++)
+		{
+			all[i].Hide = element.GetAttribute("hidden")[i] == '1';
 		}
 	}
 }

@@ -51,6 +51,7 @@ public class Panel_Controlmenu : MonoBehaviour
 
     public void MainMenu_Click()
     {
+        this.gameObject.SetActive(false);
         PopupYesNo popup = Can_Popups_Code.CreatePopupYesNo("主菜单", "回到主菜单? 没有保存的进度会丢失.");
         popup.YesClicked = Loader.Instance.GoBackToMainMenu;
     }

@@ -19,6 +19,11 @@ public class Panel_Corps_Code : MonoBehaviour
         Instance = this;
     }
 
+    void OnEnable()
+    {
+        this.UpdateData();
+    }
+
     void Update()
     {
         if (this.dirty)

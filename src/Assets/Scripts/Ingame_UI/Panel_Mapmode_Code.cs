@@ -17,6 +17,11 @@ public class Panel_Mapmode_Code : MonoBehaviour
         Instance = this;
     }
 
+    void OnEnable()
+    {
+        this.ecoView = false;
+    }
+
     public void TurnButton_Click()
     {
         WorldController.Instance.DoNextRound();

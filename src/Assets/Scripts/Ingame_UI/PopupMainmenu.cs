@@ -16,6 +16,24 @@ public class PopupMainmenu : PopupGeneral
 
     public void Load_Click()
     {
-        throw new System.NotImplementedException("Save and load (PopupMainmenu.Load_Click)");
+        SavegameManager.Instance.LoadSavegame(SavegameManager.SavegamePath);
+        this.Close();
+        Panel_Requests.Instance.Clear();
+        foreach (DiplomaticMessage message in Player.Instance.Controlling.Diplomacy.IncomingMessages)
+        {
+            //The offers that the requests panel showed when the game was saved.
+            if ((message.IsOffer || message.IsInvitation) && !message.AlreadyProcessed && !message.RelatedContract.NotDeniable && message.RelatedContract.Initiator != null)
+            {
+                //X
+                Panel_Requests.Instance.gameObject.SetActive(true);
+            }
+        }
+        PreviewCamera.Instance.gameObject.SetActive(false);
+        MainCamera.Instance.gameObject.SetActive(true);
+        MainCamera.Instance.PointLight.gameObject.SetActive(true);
+        Panel_Nation_Code.Instance.gameObject.SetActive(true);
+        Panel_Mapmode_Code.Instance.gameObject.SetActive(true);
+        Can_Game_UI_Code.Instance.PanelRound.SetActive(true);
+        Can_Game_UI_Code.Instance.UpdateRoundPanel();
     }
 }

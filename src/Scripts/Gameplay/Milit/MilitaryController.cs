@@ -27,6 +27,7 @@ public class MilitaryController : MonoBehaviour
         corps.transform.SetParent(province.transform);
         corps.transform.localPosition = Vector3.zero;
         corps.OwnedBy = owner;
+        corps.OldPlace = province;
         foreach (Division division in divisions)
         {
             owner.Production.PlacableDivisions.Remove(division.gameObject);

@@ -1,0 +1,167 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SaveLoadTests
+{
+    private static string Id(Component c)
+    {
+        return c == null ? "-" : c.GetComponent<UIDContainer>().UID.Substring(0, 6);
+    }
+
+    /// <summary>
+    /// What the round trip must keep: round, nations, provinces, corps and divisions, battles, technologies, builds,
+    /// contracts, offers and orders.
+    /// </summary>
+    private static string Snapshot()
+    {
+        WorldController w = WorldController.Instance;
+        string s = "round " + w.Round + " player " + Id(Player.Instance.Controlling) + " battles " + MilitaryController.Instance.Battles.Count;
+        foreach (Nation n in w.Nations)
+        {
+            s += "\nnation " + Id(n) + n.NationColor + n.GetComponent<AIMain>().enabled + " money " + n.ResourceMoney.GetComponent<Resource>().Amount
+                + " techs " + string.Join(",", n.Research.Technologies.Select(t => t.GetComponent<Technology>().Level + "/" + t.GetComponent<Technology>().Active))
+                + " builds " + string.Join(",", n.Production.CurrentlyBuilding.Select(b => b.GetComponent<Buildable>().BuildName + b.GetComponent<Buildable>().RoundsLeft + Id(b.GetComponent<Buildable>().LinkedEnhancement?.GetProvince())))
+                + " contracts " + string.Join(",", n.Diplomacy.GetCurrentContracts_Internal().Select(c => c.ContractName + string.Join("+", c.Members.Select(Id))));
+        }
+        foreach (Province p in w.Provinces.OrderBy(Id))
+        {
+            s += "\n" + Id(p) + p.transform.position + Id(p.OwnedBy) + Id(p.ControlledBy) + p.Terrain.Name + p.Neighbours.Count + p.EnhancementIndustry.Level;
+        }
+        foreach (Corps c in w.CorpsList)
+        {
+            s += "\ncorps " + Id(c) + Id(c.GetPlace()) + Id(c.OwnedBy) + " battles " + c.InBattles.Count + string.Join(",", c.Divisions.Select(d => d.DivisionName + d.Organisation));
+        }
+        foreach (MarketOffer o in MarketController.Instance.Offers)
+        {
+            s += "\noffer " + Id(o.Seller) + o.Offering.ResourceName + o.MaxUnits + o.WannaHave.ResourceName;
+        }
+        return s + "\norders " + string.Join(",", Player.Instance.GetComponents<StrategicOrder>().Select(o => o.GetName()));
+    }
+
+    /// <summary>
+    /// Opens the control menu unless it is open, and presses one of its buttons.
+    /// </summary>
+    private static string Menu(HostConsole host, string button)
+    {
+        if (!host.Execute("screen").Contains("Panel_Controlmenu/" + button))
+        {
+            host.Execute("click BtnMenu");
+        }
+        return host.Execute("click Panel_Controlmenu/" + button);
+    }
+
+    private static Corps Place(HostConsole host, Nation nation, Province province)
+    {
+        GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
+        division.transform.SetParent(nation.Production.transform);
+        nation.Production.PlacableDivisions.Add(division);
+        if (nation != Player.Instance.Controlling)
+        {
+            return MilitaryController.Instance.CreateCorps(province, nation, new[] { division.GetComponent<Division>() });
+        }
+        host.Execute("click BtnPlacing");
+        Play.Tap(host, province);
+        return province.GetCorpsArray().Last();
+    }
+
+    [Fact]
+    public void AGameSavedAfterSomeRoundsLoadsFromTheMainMenuAndGoesOn()
+    {
+        HostConsole host = Play.NewRandomGame();
+        File.Delete(SavegameManager.SavegamePath);
+        WorldController world = WorldController.Instance;
+        Nation me = Player.Instance.Controlling;
+        foreach (Resource resource in new[] { me.ResourceMetal, me.ResourceOil, me.ResourceMaterial, me.ResourceMoney, me.ResourceManpower }.Select(r => r.GetComponent<Resource>()))
+        {
+            resource.Amount = 1000;
+        }
+        Province land = world.GetOwnedProvinces(me).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water));
+        Province target = land.Neighbours.First(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water);
+        Nation foe = target.OwnedBy;
+        Menu(host, "BtnResearch");
+        host.Execute("click TechGridElement(Clone)#5");
+        host.Execute("click BtnResearch");
+        host.Execute("click PopupResearch(Clone)/BtnClose");
+        Menu(host, "BtnProduction");
+        host.Execute("click BuildOptionList/BuildableIcon(Clone)");
+        host.Execute("click BuildButton");
+        host.Execute("click PopupProduction(Clone)/BtnClose");
+        Menu(host, "BtnCommand");
+        host.Execute("click BtnAdd");
+        host.Execute("click BtnProtectBorders");
+        host.Execute("click ToggleTypeGuards");
+        host.Execute("click BtnAdd");
+        host.Execute("click PopupCommand(Clone)/CloseHolder/BtnClose");
+        Menu(host, "BtnDiplomacy");
+        host.Execute("click NationList/Nation" + world.Nations.IndexOf(foe));
+        host.Execute("click BtnSendContractWar");
+        host.Execute("click PopupDiplomacy(Clone)/BtnClose");
+        Play.NextRound(host);
+
+        WorldSettings.Instance.AI_Enabled = false; // the foe's corps stays to be attacked
+        Place(host, me, land);
+        Place(host, foe, target).Divisions[0].Organisation = 30;
+        Play.Tap(host, land);
+        Play.Tap(host, target);
+        Play.NextRound(host);
+        WorldSettings.Instance.AI_Enabled = true;
+        Play.Tap(host, world.GetCentralProvince(me));
+        host.Execute("click BtnBuild");
+        host.Execute("click BtnBuild1");
+        host.Execute("click PopupEnhancements(Clone)/BtnClose");
+        Menu(host, "BtnMarket");
+        host.Execute("click BtnNewOffer");
+        host.Execute("type InputAmountToSell 5");
+        host.Execute("click BtnCreate");
+        host.Execute("click PopupMarket(Clone)/BtnClose");
+        Place(host, me, world.GetOwnedProvinces(me).Last(p => !p.Terrain.Water));
+        Assert.NotEmpty(MilitaryController.Instance.Battles);
+        Assert.Equal(2, me.Production.CurrentlyBuilding.Count);
+
+        Assert.Contains("游戏已保存.", Menu(host, "BtnSave"));
+        host.Execute("click PopupInfo(Clone)/BtnOK");
+        string saved = Snapshot();
+        Menu(host, "BtnMainMenu");
+        Assert.Contains("BtnLoad] 读取游戏", host.Execute("click BtnYes"));
+        string screen = host.Execute("click BtnLoad");
+        Assert.Contains("TxtRound: 回合 3", screen);
+        Assert.Equal(saved, Snapshot());
+        Assert.Empty(Engine.LoggedExceptions);
+
+        Play.NextRound(host);
+        Assert.Equal(3, WorldController.Instance.Round);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void AnUnansweredOfferIsInTheRequestsPanelAgainAfterLoading()
+    {
+        HostConsole host = Play.NewRandomGame();
+        File.Delete(SavegameManager.SavegamePath);
+        Play.NextRound(host);
+        string requests = string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender)));
+        Assert.NotEmpty(requests);
+        Menu(host, "BtnSave");
+        host.Execute("click PopupInfo(Clone)/BtnOK");
+        Menu(host, "BtnMainMenu");
+        host.Execute("click BtnYes");
+        host.Execute("click BtnLoad");
+        Assert.Contains("Panel_Requests/RequestEntry(Clone)]", host.Execute("screen"));
+        Assert.Equal(requests, string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender))));
+        host.Execute("click RequestEntry(Clone)");
+        host.Execute("click BtnAccept");
+        Assert.Contains(Player.Instance.Controlling.Diplomacy.OutgoingMessages, m => m.Accepted);
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void WithoutASavegameTheLoadButtonLeavesTheMainMenu()
+    {
+        HostConsole host = new HostConsole();
+        File.Delete(SavegameManager.SavegamePath);
+        Assert.Contains("BtnLoad] 读取游戏", host.Execute("click BtnLoad") + host.Execute("screen"));
+        Assert.IsType<FileNotFoundException>(Engine.LoggedExceptions.Single());
+    }
+}
