@@ -17,13 +17,13 @@ public class SaveLoadTests
     private static string Snapshot()
     {
         WorldController w = WorldController.Instance;
-        string s = "round " + w.Round + " player " + Id(Player.Instance.Controlling) + " battles " + MilitaryController.Instance.Battles.Count;
+        string s = w.Round + Id(Player.Instance.Controlling) + MilitaryController.Instance.Battles.Count;
         foreach (Nation n in w.Nations)
         {
-            s += "\nnation " + Id(n) + n.NationColor + n.GetComponent<AIMain>().enabled + " money " + n.ResourceMoney.GetComponent<Resource>().Amount
-                + " techs " + string.Join(",", n.Research.Technologies.Select(t => t.GetComponent<Technology>().Level + "/" + t.GetComponent<Technology>().Active))
-                + " builds " + string.Join(",", n.Production.CurrentlyBuilding.Select(b => b.GetComponent<Buildable>().BuildName + b.GetComponent<Buildable>().RoundsLeft + Id(b.GetComponent<Buildable>().LinkedEnhancement?.GetProvince())))
-                + " contracts " + string.Join(",", n.Diplomacy.GetCurrentContracts_Internal().Select(c => c.ContractName + string.Join("+", c.Members.Select(Id))));
+            s += "\n" + Id(n) + n.NationColor + n.GetComponent<AIMain>().enabled + n.ResourceMoney.GetComponent<Resource>().Amount
+                + string.Join(",", n.Research.Technologies.Select(t => t.GetComponent<Technology>().Level + "/" + t.GetComponent<Technology>().Active))
+                + string.Join(",", n.Production.CurrentlyBuilding.Select(b => b.GetComponent<Buildable>().BuildName + b.GetComponent<Buildable>().RoundsLeft + Id(b.GetComponent<Buildable>().LinkedEnhancement?.GetProvince())))
+                + string.Join(",", n.Diplomacy.GetCurrentContracts_Internal().Select(c => c.ContractName + string.Join("+", c.Members.Select(Id))));
         }
         foreach (Province p in w.Provinces.OrderBy(Id))
         {
@@ -31,13 +31,13 @@ public class SaveLoadTests
         }
         foreach (Corps c in w.CorpsList)
         {
-            s += "\ncorps " + Id(c) + Id(c.GetPlace()) + Id(c.OwnedBy) + " battles " + c.InBattles.Count + string.Join(",", c.Divisions.Select(d => d.DivisionName + d.Organisation));
+            s += "\n" + Id(c) + Id(c.GetPlace()) + Id(c.OwnedBy) + c.InBattles.Count + string.Join(",", c.Divisions.Select(d => d.DivisionName + d.Organisation));
         }
         foreach (MarketOffer o in MarketController.Instance.Offers)
         {
-            s += "\noffer " + Id(o.Seller) + o.Offering.ResourceName + o.MaxUnits + o.WannaHave.ResourceName;
+            s += "\n" + Id(o.Seller) + o.Offering.ResourceName + o.MaxUnits + o.WannaHave.ResourceName;
         }
-        return s + "\norders " + string.Join(",", Player.Instance.GetComponents<StrategicOrder>().Select(o => o.GetName()));
+        return s + "\n" + string.Join(",", Player.Instance.GetComponents<StrategicOrder>().Select(o => o.GetName()));
     }
 
     /// <summary>
@@ -50,6 +50,23 @@ public class SaveLoadTests
             host.Execute("click BtnMenu");
         }
         return host.Execute("click Panel_Controlmenu/" + button);
+    }
+
+    /// <summary>
+    /// 菜单 → 保存, 菜单 → 主菜单 → 是, 读取游戏: returns what the load showed.
+    /// </summary>
+    private static string SaveAndLoad(HostConsole host)
+    {
+        Assert.Contains("游戏已保存.", Menu(host, "BtnSave"));
+        host.Execute("click PopupInfo(Clone)/BtnOK");
+        Menu(host, "BtnMainMenu");
+        Assert.Contains("BtnLoad] 读取游戏", host.Execute("click BtnYes"));
+        return host.Execute("click BtnLoad");
+    }
+
+    private static string Requests()
+    {
+        return string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender)));
     }
 
     private static Corps Place(HostConsole host, Nation nation, Province province)
@@ -73,10 +90,8 @@ public class SaveLoadTests
         File.Delete(SavegameManager.SavegamePath);
         WorldController world = WorldController.Instance;
         Nation me = Player.Instance.Controlling;
-        foreach (Resource resource in new[] { me.ResourceMetal, me.ResourceOil, me.ResourceMaterial, me.ResourceMoney, me.ResourceManpower }.Select(r => r.GetComponent<Resource>()))
-        {
-            resource.Amount = 1000;
-        }
+        me.GetTradableResources_Internal().ForEach(r => r.Amount = 1000);
+        me.ResourceManpower.GetComponent<Resource>().Amount = 1000;
         Province land = world.GetOwnedProvinces(me).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water));
         Province target = land.Neighbours.First(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water);
         Nation foe = target.OwnedBy;
@@ -98,6 +113,10 @@ public class SaveLoadTests
         host.Execute("click NationList/Nation" + world.Nations.IndexOf(foe));
         host.Execute("click BtnSendContractWar");
         host.Execute("click PopupDiplomacy(Clone)/BtnClose");
+        Province coast = world.GetOwnedProvinces(me).First(p => p != land && p.Neighbours.Any(n => n.Terrain.Water));
+        Corps fleet = Place(host, me, coast);
+        Play.Tap(host, coast);
+        Play.Tap(host, coast.Neighbours.First(n => n.Terrain.Water));
         Play.NextRound(host);
 
         WorldSettings.Instance.AI_Enabled = false; // the foe's corps stays to be attacked
@@ -116,17 +135,13 @@ public class SaveLoadTests
         host.Execute("type InputAmountToSell 5");
         host.Execute("click BtnCreate");
         host.Execute("click PopupMarket(Clone)/BtnClose");
-        Place(host, me, world.GetOwnedProvinces(me).Last(p => !p.Terrain.Water));
+        fleet.Divisions[0].Organisation = 20;
+        Assert.True(fleet.GetPlace().Terrain.Water);
         Assert.NotEmpty(MilitaryController.Instance.Battles);
         Assert.Equal(2, me.Production.CurrentlyBuilding.Count);
 
-        Assert.Contains("游戏已保存.", Menu(host, "BtnSave"));
-        host.Execute("click PopupInfo(Clone)/BtnOK");
         string saved = Snapshot();
-        Menu(host, "BtnMainMenu");
-        Assert.Contains("BtnLoad] 读取游戏", host.Execute("click BtnYes"));
-        string screen = host.Execute("click BtnLoad");
-        Assert.Contains("TxtRound: 回合 3", screen);
+        Assert.Contains("TxtRound: 回合 3", SaveAndLoad(host));
         Assert.Equal(saved, Snapshot());
         Assert.Empty(Engine.LoggedExceptions);
 
@@ -141,15 +156,11 @@ public class SaveLoadTests
         HostConsole host = Play.NewRandomGame();
         File.Delete(SavegameManager.SavegamePath);
         Play.NextRound(host);
-        string requests = string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender)));
+        string requests = Requests();
         Assert.NotEmpty(requests);
-        Menu(host, "BtnSave");
-        host.Execute("click PopupInfo(Clone)/BtnOK");
-        Menu(host, "BtnMainMenu");
-        host.Execute("click BtnYes");
-        host.Execute("click BtnLoad");
+        SaveAndLoad(host);
         Assert.Contains("Panel_Requests/RequestEntry(Clone)]", host.Execute("screen"));
-        Assert.Equal(requests, string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender))));
+        Assert.Equal(requests, Requests());
         host.Execute("click RequestEntry(Clone)");
         host.Execute("click BtnAccept");
         Assert.Contains(Player.Instance.Controlling.Diplomacy.OutgoingMessages, m => m.Accepted);

@@ -21,4 +21,23 @@ public class StartTests
         Assert.DoesNotContain("BtnGenerate", scenarios);
         Assert.Empty(Engine.LoggedExceptions);
     }
+
+    [Fact]
+    public void BackToTheMainMenuEndsTheGameAndANewOneCanStart()
+    {
+        HostConsole host = Play.NewRandomGame();
+        host.Execute("click BtnMenu");
+        host.Execute("click BtnMainMenu");
+        string menu = host.Execute("click BtnYes");
+        Assert.Contains("+ [Can_Popups_Code/PopupMainmenu(Clone)/BtnNewGame] 新游戏", menu);
+        Assert.DoesNotContain("TurnButton", host.Execute("screen"));
+        Assert.True(WorldController.Instance == null);
+
+        host.Execute("click BtnNewGame");
+        host.Execute("click BtnGenerate");
+        Play.Tap(host, WorldController.Instance.GetCentralProvince(WorldController.Instance.Nations[0]));
+        host.Execute("click BtnPlay");
+        Assert.Contains("[Can_Game_UI_Code/Panel_Mapmode/TurnButton] 下一轮", host.Execute("screen"));
+        Assert.Empty(Engine.LoggedExceptions);
+    }
 }

@@ -113,17 +113,10 @@ public partial class MainScene
         enhancement.MaxLevel = maxLevel;
         enhancement.Icon = BlankSprite(title);
         Buildable buildable = go.GetComponent<Buildable>();
-        buildable.BuildName = title;
-        buildable.Information = information;
+        SetBuildable(buildable, title, information, costs, rounds);
+        buildable.Locked = false;
         buildable.Sprite = enhancement.Icon;
         buildable.LinkedEnhancement = enhancement;
-        buildable.CostsMetal = costs[0];
-        buildable.CostsOil = costs[1];
-        buildable.CostsMaterial = costs[2];
-        buildable.CostsMoney = costs[3];
-        buildable.CostsManpower = costs[4];
-        buildable.CostsIndustryPerRound = costs[5];
-        buildable.RoundsToBuild = rounds;
         return enhancement;
     }
 }

@@ -58,7 +58,7 @@ public class WorldLoader : MonoBehaviour
             ContractGeneral contract = Instantiate(world.GetContractPrefab(element.GetAttribute("name"))).GetComponent<ContractGeneral>();
             contract.transform.SetParent(world.ContainerContracts.transform);
             contract.Initiator = world.GetNationByUID(element.GetAttribute("initiator"));
-            contract.Members = Nations(element.GetAttribute("members"));
+            contract.Members = List(element.GetAttribute("members"), world.GetNationByUID);
             if (contract is ContractPeace peace)
             {
                 peace.WhitePeace = B(element, "white");
@@ -105,8 +105,7 @@ public class WorldLoader : MonoBehaviour
 
         foreach (XmlElement element in root["corpsList"].ChildNodes)
         {
-            Province place = world.GetProvinceByUID(element.GetAttribute("place"));
-            MilitaryController.Instance.CreateCorps(place, world.GetNationByUID(element.GetAttribute("ownedBy")), new Division[0]).ParseFromXML(element);
+            MilitaryController.Instance.CreateCorps(provinces[element.GetAttribute("place")], world.GetNationByUID(element.GetAttribute("ownedBy")), new Division[0]).ParseFromXML(element);
         }
         foreach (XmlElement element in root["battles"].ChildNodes)
         {
@@ -209,10 +208,5 @@ public class WorldLoader : MonoBehaviour
     private static List<T> List<T>(string values, System.Converter<string, T> parse)
     {
         return new List<string>(values.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)).ConvertAll(parse);
-    }
-
-    private static List<Nation> Nations(string uids)
-    {
-        return List(uids, WorldController.Instance.GetNationByUID);
     }
 }

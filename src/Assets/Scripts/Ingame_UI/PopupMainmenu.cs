@@ -24,7 +24,7 @@ public class PopupMainmenu : PopupGeneral
             //The offers that the requests panel showed when the game was saved.
             if ((message.IsOffer || message.IsInvitation) && !message.AlreadyProcessed && !message.RelatedContract.NotDeniable && message.RelatedContract.Initiator != null)
             {
-                //X
+                Panel_Requests.Instance.CreateEntry(message);
                 Panel_Requests.Instance.gameObject.SetActive(true);
             }
         }
@@ -32,6 +32,7 @@ public class PopupMainmenu : PopupGeneral
         MainCamera.Instance.gameObject.SetActive(true);
         MainCamera.Instance.PointLight.gameObject.SetActive(true);
         Panel_Nation_Code.Instance.gameObject.SetActive(true);
+        Panel_Sidemenu_Code.Instance.gameObject.SetActive(true);
         Panel_Mapmode_Code.Instance.gameObject.SetActive(true);
         Can_Game_UI_Code.Instance.PanelRound.SetActive(true);
         Can_Game_UI_Code.Instance.UpdateRoundPanel();

@@ -48,7 +48,7 @@ public class TechInfantry : Technology
 				d.GetComponent<DivisionModernizer>().CurrentLevel = Level;
 				d.GetComponent<DivisionModernizer>().CalculateFinalValues(true);
 				if (d.GetCorps().GetPlace().Terrain.Water)
-					d.GetCorps().OnEnteringWater();
+					d.GetCorps().OnEnteringWater(50);
 			}
 		}
 	}
