@@ -134,7 +134,7 @@ public class ViewsTests
     [Fact]
     public void NewsKeepsTheLastThreeAndHidesWhenAllAreClosed()
     {
-        HostConsole host = new HostConsole();
+        HostConsole host = Play.NewRandomGame();
         for (int i = 1; i <= 4; i++)
         {
             Panel_News.Instance.CreateNews("新闻 " + i);

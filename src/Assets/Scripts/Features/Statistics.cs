@@ -1,19 +1,14 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A nation's figures over the game, shown by PopupStats: one entry per round in each history.
+/// A nation's rating over the game, shown by PopupStats.
 /// </summary>
 public class Statistics : MonoBehaviour
 {
     public float Rating;
-    public List<float> RatingHistory = new List<float>();
-    public List<int> ProvincesHistory = new List<int>();
-    public List<int> DivisionsHistory = new List<int>();
-    public List<float> IndustryHistory = new List<float>();
 
     /// <summary>
-    /// Rates the nation by its provinces, its army, its industry and its technologies' levels, and records the round.
+    /// Rates the nation by its provinces, its army, its industry and its technologies' levels.
     /// </summary>
     public void UpdateRating()
     {
@@ -27,9 +22,5 @@ public class Statistics : MonoBehaviour
             levels += item.GetComponent<Technology>().Level;
         }
         this.Rating = provinces * 10 + divisions * 5 + industry * 2 + levels * 3;
-        this.RatingHistory.Add(this.Rating);
-        this.ProvincesHistory.Add(provinces);
-        this.DivisionsHistory.Add(divisions);
-        this.IndustryHistory.Add(industry);
     }
 }

@@ -183,13 +183,7 @@ public class WorldLoader : MonoBehaviour
             division.GetComponent<Division>().ParseFromXML(placable);
             nation.Production.PlacableDivisions.Add(division);
         }
-        Statistics stats = nation.GetComponent<Statistics>();
-        XmlElement history = element["statistics"];
-        stats.Rating = F(history, "rating");
-        stats.RatingHistory = List(history.GetAttribute("ratings"), float.Parse);
-        stats.ProvincesHistory = List(history.GetAttribute("provinces"), int.Parse);
-        stats.DivisionsHistory = List(history.GetAttribute("divisions"), int.Parse);
-        stats.IndustryHistory = List(history.GetAttribute("industry"), float.Parse);
+        nation.GetComponent<Statistics>().Rating = F(element["statistics"], "rating");
     }
 
     private static float F(XmlElement element, string name)

@@ -153,8 +153,7 @@ public class WorldSaver : MonoBehaviour
             parts.AppendChild(division.GetComponent<Division>().GetXMLElement(document));
         }
         Statistics stats = nation.GetComponent<Statistics>();
-        Add(element, "statistics", "rating", stats.Rating, "ratings", string.Join(" ", stats.RatingHistory), "provinces", string.Join(" ", stats.ProvincesHistory),
-            "divisions", string.Join(" ", stats.DivisionsHistory), "industry", string.Join(" ", stats.IndustryHistory));
+        Add(element, "statistics", "rating", stats.Rating);
     }
 
     /// <summary>

@@ -17,6 +17,7 @@ public class Panel_Corps_Code : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        this.gameObject.SetActive(false);
     }
 
     void OnEnable()

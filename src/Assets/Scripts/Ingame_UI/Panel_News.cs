@@ -21,6 +21,20 @@ public class Panel_News : MonoBehaviour
         this.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The news belong to a game: they go with its world.
+    /// </summary>
+    void Update()
+    {
+        if (WorldController.Instance == null)
+        {
+            foreach (GameObject item in new List<GameObject>(this.items))
+            {
+                this.News_Click(item);
+            }
+        }
+    }
+
     public void CreateNews(string content, params Nation[] nations)
     {
         GameObject item = Instantiate(this.PrefabNewsItem);

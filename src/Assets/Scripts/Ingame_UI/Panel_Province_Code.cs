@@ -18,6 +18,7 @@ public class Panel_Province_Code : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        this.gameObject.SetActive(false);
     }
 
     public void Show(Province province)

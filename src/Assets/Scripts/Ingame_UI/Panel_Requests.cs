@@ -21,6 +21,17 @@ public class Panel_Requests : MonoBehaviour
         this.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The requests belong to a game: they go with its world.
+    /// </summary>
+    void Update()
+    {
+        if (WorldController.Instance == null)
+        {
+            this.Clear();
+        }
+    }
+
     public void CreateEntry(DiplomaticMessage message)
     {
         RequestEntry entry = Instantiate(this.PrefabEntry.gameObject).GetComponent<RequestEntry>();
