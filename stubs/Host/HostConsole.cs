@@ -104,22 +104,33 @@ public class HostConsole
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
+    /// <summary>
+    /// The lines gone ("- ") and the new ones ("+ "), counting repeated lines.
+    /// </summary>
     private static string Diff(List<string> before, List<string> after)
     {
         StringBuilder result = new StringBuilder();
-        HashSet<string> old = new HashSet<string>(before);
-        HashSet<string> now = new HashSet<string>(after);
+        Dictionary<string, int> count = new Dictionary<string, int>();
+        foreach (string line in after)
+        {
+            count[line] = count.TryGetValue(line, out int n) ? n + 1 : 1;
+        }
         foreach (string line in before)
         {
-            if (!now.Contains(line))
+            if (count.TryGetValue(line, out int n) && n > 0)
+            {
+                count[line] = n - 1;
+            }
+            else
             {
                 result.Append("- ").Append(line).Append('\n');
             }
         }
         foreach (string line in after)
         {
-            if (!old.Contains(line))
+            if (count[line] > 0)
             {
+                count[line]--;
                 result.Append("+ ").Append(line).Append('\n');
             }
         }

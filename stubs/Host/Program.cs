@@ -11,6 +11,10 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
+            if (Console.IsInputRedirected)
+            {
+                Console.WriteLine("> " + line);
+            }
             Console.Write(host.Execute(line));
         }
     }
