@@ -42,9 +42,15 @@ public class MilitaryTests
     public void TheTurnButtonEndsTheRound()
     {
         HostConsole host = Play.NewRandomGame();
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter output = new System.IO.StringWriter();
+        System.Console.SetOut(output);
         Play.NextRound(host);
-        Assert.Equal(1, World.Round);
+        Assert.Contains("+ Can_Game_UI_Code/PanelRound/TxtRound: 回合 3", Play.NextRound(host));
+        System.Console.SetOut(console);
+        Assert.Equal(2, World.Round);
         Assert.True(Panel_Mapmode_Code.Instance.TurnButton.interactable);
+        Assert.Single(output.ToString().Split('\n'), line => line.Contains("advertisement"));
         Assert.Empty(Engine.LoggedExceptions);
     }
 

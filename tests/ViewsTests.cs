@@ -114,7 +114,7 @@ public class ViewsTests
     public void HiddenAdvicesAreSkippedAndTipsOnlyFollowTheTutorials()
     {
         new HostConsole();
-        PlayerTutorials tutorials = new PlayerTutorials();
+        PlayerTutorials tutorials = new PlayerTutorials(null);
         tutorials.ShowTutorials();
         Assert.Single(Can_Popups_Code.Instance.ActivePopups);
 

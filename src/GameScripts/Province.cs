@@ -32,6 +32,7 @@ public class Province : MonoBehaviour
 
     private bool fogged;
     private bool selected;
+    private static Province selectedProvince;
     private Color color = Color.white;
 
     public Plot plot_type
@@ -45,10 +46,21 @@ public class Province : MonoBehaviour
         set { this.fogged = value; }
     }
 
+    /// <summary>
+    /// One province at a time is selected: selecting one deselects the one before.
+    /// </summary>
     public bool Selected
     {
         get { return this.selected; }
-        set { this.selected = value; }
+        set
+        {
+            if (value && selectedProvince != null && selectedProvince != this)
+            {
+                selectedProvince.selected = false;
+            }
+            this.selected = value;
+            selectedProvince = value ? this : null;
+        }
     }
 
     void Awake()

@@ -7,9 +7,6 @@ public class NationPickingMapmode : Mapmode
 {
     public override void OnProvinceClick(Province clicked)
     {
-        if (PopupNewGame.Instance != null)
-        {
-            PopupNewGame.Instance.OnNationSelect(clicked.OwnedBy);
-        }
+        PopupNewGame.Instance.OnNationSelect(clicked.OwnedBy);
     }
 }

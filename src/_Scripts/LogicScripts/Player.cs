@@ -33,10 +33,7 @@ public class Player : MonoBehaviour
 	{
 		Instance = this;
 		this.Controlling = null;
-		if (this.Tutorials == null)
-		{
-			this.Tutorials = new PlayerTutorials();
-		}
+		this.Tutorials = new PlayerTutorials(this.Tutorials);
 		this.AutoAccept = new Dictionary<Nation, HashSet<string>>();
 		foreach (StrategicOrder order in this.GetComponents<StrategicOrder>())
 		{

@@ -35,8 +35,17 @@ public class PlayerTutorials
 		"\"战略指令\"让你的军团自动保护边界和海岸.",
 	};
 
-	public PlayerTutorials()
+	/// <summary>
+	/// A new game's tutorials; what the player hid in an earlier game stays hidden.
+	/// </summary>
+	public PlayerTutorials(PlayerTutorials earlier)
 	{
+		if (earlier != null)
+		{
+			this.Tutorials = earlier.Tutorials;
+			this.Tips = earlier.Tips;
+			return;
+		}
 		for (int i = 0; i < TutorialTexts.Length; i++)
 		{
 			this.Tutorials.Add(new HelpAdvice { Title = "教程 " + (i + 1) + "/" + TutorialTexts.Length, Text = TutorialTexts[i] });

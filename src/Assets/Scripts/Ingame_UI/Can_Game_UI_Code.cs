@@ -19,7 +19,7 @@ public class Can_Game_UI_Code : MonoBehaviour
 
     void Update()
     {
-        if (WorldController.Instance != null && this.PanelRound.activeSelf)
+        if (this.PanelRound.activeSelf)
         {
             this.UpdateRoundPanel();
         }

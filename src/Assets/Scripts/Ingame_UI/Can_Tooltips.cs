@@ -16,10 +16,14 @@ public class Can_Tooltips : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// A tooltip in the middle of the canvas, or where the pointer is.
+    /// </summary>
     public void CreateTooltip(string text, float width, float height, float duration, bool centered = false, float alpha = 1f)
     {
         RectTransform canvas = this.GetComponent<RectTransform>();
-        this.CreateTooltipXY(text, canvas.rect.width / 2, canvas.rect.height / 2, width, height, duration, alpha);
+        Vector3 position = centered ? new Vector3(canvas.rect.width / 2, canvas.rect.height / 2, 0) : Input.mousePosition;
+        this.CreateTooltipXY(text, position.x, position.y, width, height, duration, alpha);
     }
 
     public void CreateTooltipXY(string text, float x, float y, float width, float height, float duration, float alpha)
