@@ -83,4 +83,20 @@ public class AITests
         Assert.Contains(coast, ai.GetControlledBorderProvincesTo(across, true));
         Assert.Equal(coast.Neighbours.Any(n => n.ControlledBy == across), ai.GetControlledBorderProvincesTo(across, false).Contains(coast));
     }
+
+    [Fact]
+    public void AICorpsAtWarAttackAWeakerEnemyProvinceNextToThem()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation ai = WorldController.Instance.Nations.Find(n => n != Player.Instance.Controlling);
+        Province place = WorldController.Instance.GetOwnedProvinces(ai).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy == ai) && p.Neighbours.Any(n => !n.Terrain.Water && n.ControlledBy != null && n.ControlledBy != ai));
+        Nation enemy = place.Neighbours.First(n => !n.Terrain.Water && n.ControlledBy != null && n.ControlledBy != ai).ControlledBy;
+        ai.Diplomacy.Send(WorldController.Instance.PrefabContractWar, enemy);
+        GameObject division = Object.Instantiate(ai.Production.BuildableDivisions[0]);
+        Corps corps = MilitaryController.Instance.CreateCorps(place, ai, new[] { division.GetComponent<Division>() });
+
+        ai.GetComponent<AIMain>().DoNextRound();
+
+        Assert.Equal(enemy, corps.GetMoveTarget().ControlledBy);
+    }
 }

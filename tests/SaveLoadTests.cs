@@ -22,7 +22,7 @@ public class SaveLoadTests
         {
             s += "\n" + Id(n) + n.NationColor + n.GetComponent<AIMain>().enabled + n.ResourceMoney.GetComponent<Resource>().Amount
                 + string.Join(",", n.Research.Technologies.Select(t => t.GetComponent<Technology>().Level + "/" + t.GetComponent<Technology>().Active))
-                + string.Join(",", n.Production.CurrentlyBuilding.Select(b => b.GetComponent<Buildable>().BuildName + b.GetComponent<Buildable>().RoundsLeft + Id(b.GetComponent<Buildable>().LinkedEnhancement?.GetProvince())))
+                + string.Join(",", n.Production.CurrentlyBuilding.Select(b => b.GetComponent<Buildable>().BuildName + b.GetComponent<Buildable>().RoundsLeft + Id(b.GetComponent<Buildable>().LinkedEnhancement?.GetProvince()) + b.GetComponent<Division>()?.SoftAttack))
                 + string.Join(",", n.Diplomacy.GetCurrentContracts_Internal().Select(c => c.ContractName + string.Join("+", c.Members.Select(Id))));
         }
         foreach (Province p in w.Provinces.OrderBy(Id))

@@ -199,7 +199,13 @@ public class HostConsole
             if (go.GetComponent<Button>() != null)
             {
                 Button button = go.GetComponent<Button>();
-                lines.Add("[" + path + "] " + Caption(go, "Text") + (button.interactable ? string.Empty : " (不可用)"));
+                Image image = go.GetComponent<Image>();
+                string caption = Caption(go, "Text");
+                if (caption.Length == 0 && image != null && image.sprite != null)
+                {
+                    caption = "<" + image.sprite.name + " " + Hex(image.color) + ">";
+                }
+                lines.Add("[" + path + "] " + caption + (button.interactable ? string.Empty : " (不可用)"));
             }
             else if (go.GetComponent<Toggle>() != null)
             {

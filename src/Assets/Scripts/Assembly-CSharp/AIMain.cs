@@ -175,7 +175,7 @@ public class AIMain : MonoBehaviour
 			Province target = null;
 			foreach (Province neighbour in place.Neighbours)
 			{
-				if (neighbour.ControlledBy != null && !neighbour.Terrain.Water && nation.Diplomacy.HasActive<ContractWar>(nation, neighbour.ControlledBy) && this.GetForeignOrg(neighbour, nation) < corps.GetOrg())
+				if (neighbour.ControlledBy != null && !neighbour.Terrain.Water && MilitaryController.Instance.AtWar(nation, neighbour.ControlledBy) && this.GetForeignOrg(neighbour, nation) < corps.GetOrg())
 				{
 					target = neighbour;
 				}

@@ -174,6 +174,11 @@ public class WorldLoader : MonoBehaviour
             GameObject building = Instantiate(source);
             building.transform.SetParent(nation.Production.transform);
             building.GetComponent<Buildable>().ParseFromXML(build);
+            if (build["divModernizer"] != null)
+            {
+                building.GetComponent<DivisionModernizer>().ParseFromXML(build["divModernizer"]);
+                building.GetComponent<DivisionModernizer>().CalculateFinalValues();
+            }
             nation.Production.CurrentlyBuilding.Add(building);
         }
         foreach (XmlElement placable in element["placable"].ChildNodes)
@@ -181,6 +186,7 @@ public class WorldLoader : MonoBehaviour
             GameObject division = Instantiate(nation.Production.BuildableDivisions.Find(d => d.GetComponent<Division>().DivisionName.Replace(' ', '_') == placable.GetAttribute("name")));
             division.transform.SetParent(nation.Production.transform);
             division.GetComponent<Division>().ParseFromXML(placable);
+            division.GetComponent<DivisionModernizer>().CalculateFinalValues(true);
             nation.Production.PlacableDivisions.Add(division);
         }
         nation.GetComponent<Statistics>().Rating = F(element["statistics"], "rating");

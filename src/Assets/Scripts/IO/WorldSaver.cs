@@ -145,7 +145,11 @@ public class WorldSaver : MonoBehaviour
         parts = Add(element, "building");
         foreach (GameObject building in nation.Production.CurrentlyBuilding)
         {
-            parts.AppendChild(building.GetComponent<Buildable>().GetXMLElement(document));
+            XmlElement build = (XmlElement)parts.AppendChild(building.GetComponent<Buildable>().GetXMLElement(document));
+            if (building.GetComponent<DivisionModernizer>() != null)
+            {
+                build.AppendChild(building.GetComponent<DivisionModernizer>().GetXMLElement(document));
+            }
         }
         parts = Add(element, "placable");
         foreach (GameObject division in nation.Production.PlacableDivisions)
