@@ -10,26 +10,6 @@ public class MilitaryTests
         get { return WorldController.Instance; }
     }
 
-    /// <summary>
-    /// Divisions as production finishes them, placed as a corps: the player's through the placing mapmode.
-    /// </summary>
-    private static Corps Place(HostConsole host, Nation nation, Province province, int divisions)
-    {
-        for (int i = 0; i < divisions; i++)
-        {
-            GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
-            division.transform.SetParent(nation.Production.transform);
-            nation.Production.PlacableDivisions.Add(division);
-        }
-        if (nation != Player.Instance.Controlling)
-        {
-            return MilitaryController.Instance.CreateCorps(province, nation, nation.Production.PlacableDivisions.ConvertAll(d => d.GetComponent<Division>()));
-        }
-        host.Execute("click BtnPlacing");
-        Play.Tap(host, province);
-        return province.GetCorpsArray().Last();
-    }
-
     private static Province Border(Nation me, out Nation foe, out Province target)
     {
         Province land = World.GetOwnedProvinces(me).First(p => !p.Terrain.Water && p.Neighbours.Any(n => n.OwnedBy != null && n.OwnedBy != me && !n.Terrain.Water));
@@ -61,7 +41,7 @@ public class MilitaryTests
         Nation me = Player.Instance.Controlling;
         Province land = World.GetOwnedProvinces(me).First(p => p.Neighbours.Any(n => n.Terrain.Water));
         Province water = land.Neighbours.First(n => n.Terrain.Water);
-        Corps corps = Place(host, me, land, 1);
+        Corps corps = Play.Place(host, me, land, 1);
         Assert.Equal(World.MapmodePolitical, World.CurrentMapmode);
         Assert.Contains("CorpsEntry(Clone)] [已选] 组织 30/30; 步兵 30/30", Play.Tap(host, land));
         Play.Tap(host, water);
@@ -88,8 +68,8 @@ public class MilitaryTests
         HostConsole host = Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
         Province land = Border(me, out Nation foe, out Province target);
-        Corps mine = Place(host, me, land, 3);
-        Corps theirs = Place(host, foe, target, 1);
+        Corps mine = Play.Place(host, me, land, 3);
+        Corps theirs = Play.Place(host, foe, target, 1);
         theirs.Divisions[0].Organisation = 2;
         WorldSettings.Instance.AI_Enabled = false;
         host.Execute("click BtnMenu");
@@ -120,7 +100,7 @@ public class MilitaryTests
     {
         HostConsole host = Play.NewRandomGame();
         Province land = World.GetOwnedProvinces(Player.Instance.Controlling).First();
-        Place(host, Player.Instance.Controlling, land, 2);
+        Play.Place(host, Player.Instance.Controlling, land, 2);
         Play.Tap(host, land);
         host.Execute("click CorpsEntry(Clone)/BtnSplit");
         host.Execute("click ListCurrentCorps/DivisionEntry(Clone)");
@@ -136,7 +116,7 @@ public class MilitaryTests
         HostConsole host = Play.NewRandomGame();
         Nation me = Player.Instance.Controlling;
         Nation foe = World.Nations.First(n => n != me);
-        Corps theirs = Place(host, foe, World.GetOwnedProvinces(foe).First(), 1);
+        Corps theirs = Play.Place(host, foe, World.GetOwnedProvinces(foe).First(), 1);
         foreach (Province province in World.Provinces.Where(p => p.OwnedBy != null && p.OwnedBy != me).ToList())
         {
             World.SetProvinceOwner(province, me);
@@ -164,7 +144,7 @@ public class MilitaryTests
         }
         Nation foe = World.Nations.First(n => n != me);
         Province target = World.GetOwnedProvinces(foe).First();
-        Corps theirs = Place(host, foe, target, 2);
+        Corps theirs = Play.Place(host, foe, target, 2);
         host.Execute("click BtnICBM");
         Play.Tap(host, target);
         Assert.Equal(0, me.Production.ReadyICBMs);
@@ -203,8 +183,8 @@ public class MilitaryTests
         Province land = Border(me, out Nation foe, out Province target);
         me.Diplomacy.Send(World.PrefabContractWar, foe);
         MilitaryController military = MilitaryController.Instance;
-        Corps mine = Place(host, me, land, 1);
-        Corps theirs = Place(host, foe, target, 1);
+        Corps mine = Play.Place(host, me, land, 1);
+        Corps theirs = Play.Place(host, foe, target, 1);
         mine.transform.SetParent(target.transform);
         military.CheckForNewBattles();
         Assert.Equal(land, mine.GetPlace());
@@ -222,7 +202,7 @@ public class MilitaryTests
         military.ManageSurrenders();
         Assert.True(mine == null);
 
-        Place(host, me, land, 1).transform.SetParent(target.transform);
+        Play.Place(host, me, land, 1).transform.SetParent(target.transform);
         military.CheckForNewBattles();
         foreach (Province province in target.Neighbours)
         {

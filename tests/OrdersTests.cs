@@ -5,17 +5,6 @@ using Xunit;
 
 public class OrdersTests
 {
-    private static Corps Place(HostConsole host, Province province)
-    {
-        Nation nation = Player.Instance.Controlling;
-        GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
-        division.transform.SetParent(nation.Production.transform);
-        nation.Production.PlacableDivisions.Add(division);
-        host.Execute("click BtnPlacing");
-        Play.Tap(host, province);
-        return province.GetCorpsArray().Last();
-    }
-
     [Fact]
     public void OrdersAreGivenRefusedRemovedAndMoveTheCorps()
     {
@@ -23,7 +12,7 @@ public class OrdersTests
         Nation me = Player.Instance.Controlling;
         Province centre = WorldController.Instance.GetCentralProvince(me);
         Province far = WorldController.Instance.GetOwnedProvinces(me).OrderByDescending(p => Vector2.Distance(p.transform.position, centre.transform.position)).First();
-        Corps corps = Place(host, far);
+        Corps corps = Play.Place(host, Player.Instance.Controlling, far);
         host.Execute("click BtnMenu");
         host.Execute("click BtnCommand");
 
@@ -56,8 +45,8 @@ public class OrdersTests
     {
         HostConsole host = Play.NewRandomGame();
         Province centre = WorldController.Instance.GetCentralProvince(Player.Instance.Controlling);
-        Corps first = Place(host, centre);
-        Corps second = Place(host, centre);
+        Corps first = Play.Place(host, Player.Instance.Controlling, centre);
+        Corps second = Play.Place(host, Player.Instance.Controlling, centre);
         HashSet<Province> targets = new HashSet<Province>(centre.Neighbours.Where(p => p.OwnedBy == Player.Instance.Controlling).Take(2));
 
         Player.Instance.GetComponent<StrategicManager>().SpreadCorps(new[] { first, second }, targets);

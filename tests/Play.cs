@@ -28,6 +28,27 @@ public static class Play
         return host;
     }
 
+    /// <summary>
+    /// Divisions as production finishes them, placed as a corps: the player's through the placing mapmode.
+    /// </summary>
+    public static Corps Place(HostConsole host, Nation nation, Province province, int divisions = 1)
+    {
+        for (int i = 0; i < divisions; i++)
+        {
+            GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
+            division.transform.SetParent(nation.Production.transform);
+            nation.Production.PlacableDivisions.Add(division);
+        }
+        if (nation != Player.Instance.Controlling)
+        {
+            return MilitaryController.Instance.CreateCorps(province, nation, nation.Production.PlacableDivisions.ConvertAll(d => d.GetComponent<Division>()));
+        }
+        host.Execute("click BtnPlacing");
+        Tap(host, province);
+        Corps[] corps = province.GetCorpsArray();
+        return corps[corps.Length - 1];
+    }
+
     public static string Tap(HostConsole host, Province province)
     {
         Vector3 position = province.transform.position;

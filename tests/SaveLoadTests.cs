@@ -69,20 +69,6 @@ public class SaveLoadTests
         return string.Join(",", Panel_Requests.Instance.GetShownRequests().Select(r => r.LinkedMessage.RelatedContract.ContractName + Id(r.LinkedMessage.Sender)));
     }
 
-    private static Corps Place(HostConsole host, Nation nation, Province province)
-    {
-        GameObject division = Object.Instantiate(nation.Production.BuildableDivisions[0]);
-        division.transform.SetParent(nation.Production.transform);
-        nation.Production.PlacableDivisions.Add(division);
-        if (nation != Player.Instance.Controlling)
-        {
-            return MilitaryController.Instance.CreateCorps(province, nation, new[] { division.GetComponent<Division>() });
-        }
-        host.Execute("click BtnPlacing");
-        Play.Tap(host, province);
-        return province.GetCorpsArray().Last();
-    }
-
     [Fact]
     public void AGameSavedAfterSomeRoundsLoadsFromTheMainMenuAndGoesOn()
     {
@@ -114,14 +100,14 @@ public class SaveLoadTests
         host.Execute("click BtnSendContractWar");
         host.Execute("click PopupDiplomacy(Clone)/BtnClose");
         Province coast = world.GetOwnedProvinces(me).First(p => p != land && p.Neighbours.Any(n => n.Terrain.Water));
-        Corps fleet = Place(host, me, coast);
+        Corps fleet = Play.Place(host, me, coast);
         Play.Tap(host, coast);
         Play.Tap(host, coast.Neighbours.First(n => n.Terrain.Water));
         Play.NextRound(host);
 
         WorldSettings.Instance.AI_Enabled = false; // the foe's corps stays to be attacked
-        Place(host, me, land);
-        Place(host, foe, target).Divisions[0].Organisation = 30;
+        Play.Place(host, me, land);
+        Play.Place(host, foe, target).Divisions[0].Organisation = 30;
         Play.Tap(host, land);
         Play.Tap(host, target);
         Play.NextRound(host);
