@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class Nation : MonoBehaviour
 {
@@ -26,6 +27,15 @@ public class Nation : MonoBehaviour
     public NationProduction Production;
     public NationResearch Research;
     public NationIndustry Industry;
+
+    /// <summary>
+    /// Shows the nation's flag on the image, tinted with the nation's colour where it has no real flag.
+    /// </summary>
+    public void ShowFlag(Image image)
+    {
+        image.sprite = this.Flag;
+        image.color = this.HasRealFlag ? Color.white : this.NationColor;
+    }
 
     public void SetColor(float r, float g, float b)
     {

@@ -11,8 +11,7 @@ public class NationSelectEntry : MonoBehaviour
     public void SetNation(Nation nation)
     {
         this.nation = nation;
-        this.GetComponent<Image>().sprite = nation.Flag;
-        this.GetComponent<Image>().color = nation.HasRealFlag ? Color.white : nation.NationColor;
+        nation.ShowFlag(this.GetComponent<Image>());
     }
 
     public void Entry_Click()

@@ -19,8 +19,7 @@ public class OrderEntry : MonoBehaviour
         this.TargetFlag.gameObject.SetActive(order.Target != null);
         if (order.Target != null)
         {
-            this.TargetFlag.sprite = order.Target.Flag;
-            this.TargetFlag.color = order.Target.HasRealFlag ? Color.white : order.Target.NationColor;
+            order.Target.ShowFlag(this.TargetFlag);
         }
         this.GetComponent<Image>().enabled = false;
     }

@@ -23,8 +23,7 @@ public class Panel_Nation_Code : MonoBehaviour
 
     public void Show(Nation nation)
     {
-        this.Flag.sprite = nation.Flag;
-        this.Flag.color = nation.HasRealFlag ? Color.white : nation.NationColor;
+        nation.ShowFlag(this.Flag);
         ShowResource(this.TxtMetal, nation.ResourceMetal);
         ShowResource(this.TxtOil, nation.ResourceOil);
         ShowResource(this.TxtMaterial, nation.ResourceMaterial);

@@ -46,8 +46,7 @@ public class Panel_News : MonoBehaviour
             GameObject icon = Instantiate(flag);
             icon.transform.SetParent(item.transform);
             icon.transform.localPosition = flag.transform.localPosition - new Vector3(i * 45, 0, 0);
-            icon.GetComponent<Image>().sprite = nations[i].Flag;
-            icon.GetComponent<Image>().color = nations[i].HasRealFlag ? Color.white : nations[i].NationColor;
+            nations[i].ShowFlag(icon.GetComponent<Image>());
             icon.SetActive(true);
         }
         item.SetActive(true);

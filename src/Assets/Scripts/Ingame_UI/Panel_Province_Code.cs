@@ -41,8 +41,7 @@ public class Panel_Province_Code : MonoBehaviour
         this.Flag.gameObject.SetActive(owner != null);
         if (owner != null)
         {
-            this.Flag.sprite = owner.Flag;
-            this.Flag.color = owner.HasRealFlag ? Color.white : owner.NationColor;
+            owner.ShowFlag(this.Flag);
         }
         this.TxtTerrain.text = this.province.Terrain.Name;
         string text = string.Empty;

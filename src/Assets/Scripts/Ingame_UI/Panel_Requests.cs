@@ -39,8 +39,7 @@ public class Panel_Requests : MonoBehaviour
         entry.transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * this.entries.Count, 0);
         entry.LinkedMessage = message;
         Image flag = entry.transform.Find("Flag").GetComponent<Image>();
-        flag.sprite = message.Sender.Flag;
-        flag.color = message.Sender.HasRealFlag ? Color.white : message.Sender.NationColor;
+        message.Sender.ShowFlag(flag);
         entry.transform.Find("Text").GetComponent<Text>().text = message.RelatedContract.ContractName;
         entry.gameObject.SetActive(true);
         this.entries.Add(entry);

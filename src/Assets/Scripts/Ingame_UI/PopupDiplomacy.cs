@@ -29,7 +29,7 @@ public class PopupDiplomacy : PopupGeneral
                 entry.name = "Nation" + WorldController.Instance.Nations.IndexOf(nation);
                 entry.transform.SetParent(this.PrefabNationEntry.transform.parent, false);
                 entry.transform.localPosition = this.PrefabNationEntry.transform.localPosition + new Vector3(70 * (shown % 5), -50 * (shown++ / 5), 0);
-                SetFlag(entry.transform.Find("Flag").GetComponent<Image>(), nation);
+                nation.ShowFlag(entry.transform.Find("Flag").GetComponent<Image>());
                 Nation picked = nation;
                 entry.GetComponent<Button>().onClick.AddListener(() => this.Select(picked));
                 entry.SetActive(true);
@@ -53,7 +53,7 @@ public class PopupDiplomacy : PopupGeneral
         }
         Nation player = Player.Instance.Controlling;
         WorldController world = WorldController.Instance;
-        SetFlag(this.TargetFlag, target);
+        target.ShowFlag(this.TargetFlag);
         this.TxtRelation.text = "关系: " + RelationController.Instance.GetRelation(player, target).ToString("0") + (player.Diplomacy.HasActive<ContractWar>(player, target) ? " (战争中)" : string.Empty);
         foreach (ContractGeneral contract in player.Diplomacy.GetCurrentContracts_Internal())
         {
@@ -97,11 +97,5 @@ public class PopupDiplomacy : PopupGeneral
         });
         action.SetActive(true);
         this.actions.Add(action);
-    }
-
-    private static void SetFlag(Image image, Nation nation)
-    {
-        image.sprite = nation.Flag;
-        image.color = nation.HasRealFlag ? Color.white : nation.NationColor;
     }
 }

@@ -20,8 +20,7 @@ public class PopupInfo : PopupGeneral
             newIcon.SetActive(true);
             newIcon.transform.SetParent(this.Icon.transform.parent);
             newIcon.transform.localScale = Vector3.one;
-            newIcon.GetComponent<Image>().sprite = nation.Flag;
-            newIcon.GetComponent<Image>().color = nation.HasRealFlag ? Color.white : nation.NationColor;
+            nation.ShowFlag(newIcon.GetComponent<Image>());
         }
     }
 

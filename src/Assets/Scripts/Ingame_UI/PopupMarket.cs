@@ -36,8 +36,7 @@ public class PopupMarket : PopupGeneral
             entry.transform.localScale = Vector3.one;
             entry.transform.localPosition = new Vector3(0, -35 * row++, 0);
             Image flag = entry.transform.Find("Flag").GetComponent<Image>();
-            flag.sprite = offer.Seller.Flag;
-            flag.color = offer.Seller.HasRealFlag ? Color.white : offer.Seller.NationColor;
+            offer.Seller.ShowFlag(flag);
             entry.transform.Find("Text").GetComponent<Text>().text = "出售 " + offer.MaxUnits.ToString("0.00") + " " + offer.Offering.ResourceName + ", 价格: " + offer.CostsPerUnit.ToString("0.00") + " " + offer.WannaHave.ResourceName + "/单位";
             MarketOffer linked = offer;
             entry.GetComponent<Button>().onClick.AddListener(() => this.Offer_Click(linked));

@@ -28,8 +28,7 @@ public class PopupStats : PopupGeneral
             entry.transform.SetParent(this.List.transform);
             entry.transform.localPosition = new Vector3(0, -45 * i, 0);
             Image flag = entry.transform.Find("Flag").GetComponent<Image>();
-            flag.sprite = nations[i].Flag;
-            flag.color = nations[i].HasRealFlag ? Color.white : nations[i].NationColor;
+            nations[i].ShowFlag(flag);
             entry.transform.Find("Text").GetComponent<Text>().text = "评分 " + (int)nations[i].GetComponent<Statistics>().Rating + "  省份 " + WorldController.Instance.CountOwnedProvinces(nations[i]) + "  师 " + WorldController.Instance.CountDivisionsOf(nations[i]);
             entry.SetActive(true);
         }

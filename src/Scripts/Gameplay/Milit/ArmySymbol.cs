@@ -18,7 +18,6 @@ public class ArmySymbol : MonoBehaviour
     {
         Corps corps = this.transform.parent.GetComponent<Corps>();
         this.Text.text = corps.Divisions.Count.ToString();
-        this.Flag.sprite = corps.OwnedBy.Flag;
-        this.Flag.color = corps.OwnedBy.HasRealFlag ? Color.white : corps.OwnedBy.NationColor;
+        corps.OwnedBy.ShowFlag(this.Flag);
     }
 }
