@@ -37,6 +37,19 @@ public class ContractGeneral : MonoBehaviour
     /// <summary>
     /// Not to oneself, not while a contract of this kind binds the two, not while one of them waits for an answer to one.
     /// </summary>
+    /// <summary>
+    /// Hands the share of one nation's tradable resources over to the other.
+    /// </summary>
+    protected static void HandOver(Nation from, Nation to, float share)
+    {
+        foreach (Resource resource in from.GetTradableResources_Internal())
+        {
+            float amount = resource.Amount * share;
+            resource.Amount -= amount;
+            to.GetResourceByName(resource.ResourceName).Amount += amount;
+        }
+    }
+
     public virtual bool CanBeSent(Nation sender, Nation receiver)
     {
         if (sender == receiver)

@@ -10,12 +10,7 @@ public class ContractGift : ContractGeneral
     public override void OnAccept(Nation acceptor)
     {
         base.OnAccept(acceptor);
-        foreach (Resource resource in this.Initiator.GetTradableResources_Internal())
-        {
-            float amount = resource.Amount * this.Share;
-            resource.Amount -= amount;
-            acceptor.GetResourceByName(resource.ResourceName).Amount += amount;
-        }
+        HandOver(this.Initiator, acceptor, this.Share);
         this.Initiator.Diplomacy.CancelSilent(this);
         acceptor.Diplomacy.CancelSilent(this);
     }

@@ -77,12 +77,7 @@ public class ContractPeace : ContractGeneral
                 world.SetProvinceController(province, winner);
             }
         }
-        foreach (Resource resource in acceptor.GetTradableResources_Internal())
-        {
-            float amount = resource.Amount * this.TakeResourcesPercent;
-            resource.Amount -= amount;
-            winner.GetResourceByName(resource.ResourceName).Amount += amount;
-        }
+        HandOver(acceptor, winner, this.TakeResourcesPercent);
         SendHome(winner, acceptor);
         SendHome(acceptor, winner);
         world.CreateInfoMessage("两个国家签订了和平条约.", true, true, new Nation[] { winner, acceptor });
