@@ -96,13 +96,7 @@ public class WorldSaver : MonoBehaviour
         list = Add(root, "icbms");
         foreach (Transform icon in world.ContainerICBMGfx.transform)
         {
-            foreach (Province province in world.Provinces)
-            {
-                if (province.transform.position == icon.position)
-                {
-                    Add(list, "icbm", "target", UID(province));
-                }
-            }
+            Add(list, "icbm", "target", UID(MilitaryController.Instance.GetICBMTarget(icon)));
         }
         list = Add(root, "orders");
         foreach (StrategicOrder order in Player.Instance.GetComponents<StrategicOrder>())

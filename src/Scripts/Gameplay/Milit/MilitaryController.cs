@@ -253,20 +253,29 @@ public class MilitaryController : MonoBehaviour
     {
         foreach (Transform icon in WorldController.Instance.ContainerICBMGfx.transform)
         {
-            foreach (Province province in WorldController.Instance.Provinces)
+            foreach (Corps corps in this.GetICBMTarget(icon).GetCorpsArray())
             {
-                if (province.transform.position == icon.position)
-                {
-                    foreach (Corps corps in province.GetCorpsArray())
-                    {
-                        this.DeleteCorps(corps);
-                    }
-                }
+                this.DeleteCorps(corps);
             }
             GameObject particles = Instantiate(WorldController.Instance.PrefabICBMParticles, icon.position, Quaternion.identity);
             particles.transform.SetParent(this.transform, true);
             Destroy(icon.gameObject);
         }
+    }
+
+    /// <summary>
+    /// The province that an ICBM icon (WorldController.CreateICBMIcon) marks as the missile's target.
+    /// </summary>
+    public Province GetICBMTarget(Transform icon)
+    {
+        foreach (Province province in WorldController.Instance.Provinces)
+        {
+            if (province.transform.position == icon.position)
+            {
+                return province;
+            }
+        }
+        return null;
     }
 
     /// <summary>
