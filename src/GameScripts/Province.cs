@@ -90,41 +90,17 @@ public class Province : MonoBehaviour
 
     public int CountCorpsOf(Nation nation)
     {
-        int count = 0;
-        foreach (Corps corps in this.GetCorpsArray())
-        {
-            if (corps.OwnedBy == nation)
-            {
-                count++;
-            }
-        }
-        return count;
+        return this.Count(corps => corps.OwnedBy == nation);
     }
 
     public int CountCorpsInBattle()
     {
-        int count = 0;
-        foreach (Corps corps in this.GetCorpsArray())
-        {
-            if (corps.IsInBattle())
-            {
-                count++;
-            }
-        }
-        return count;
+        return this.Count(corps => corps.IsInBattle());
     }
 
     public int CountCorpsNotInBattleOf(Nation nation)
     {
-        int count = 0;
-        foreach (Corps corps in this.GetCorpsArray())
-        {
-            if (corps.OwnedBy == nation && !corps.IsInBattle())
-            {
-                count++;
-            }
-        }
-        return count;
+        return this.Count(corps => corps.OwnedBy == nation && !corps.IsInBattle());
     }
 
     /// <summary>
@@ -132,15 +108,12 @@ public class Province : MonoBehaviour
     /// </summary>
     public int CountStandingCorpsNotInBattleOf(Nation nation)
     {
-        int count = 0;
-        foreach (Corps corps in this.GetCorpsArray())
-        {
-            if (corps.OwnedBy == nation && !corps.IsInBattle() && !corps.HasMoveOrder())
-            {
-                count++;
-            }
-        }
-        return count;
+        return this.Count(corps => corps.OwnedBy == nation && !corps.IsInBattle() && !corps.HasMoveOrder());
+    }
+
+    private int Count(System.Predicate<Corps> match)
+    {
+        return System.Array.FindAll(this.GetCorpsArray(), match).Length;
     }
 
     public List<Nation> GetNationsOnIt()
@@ -166,14 +139,7 @@ public class Province : MonoBehaviour
     /// </summary>
     public bool IsDefendedBy(Nation nation)
     {
-        foreach (Corps corps in this.GetCorpsArray())
-        {
-            if (corps.OwnedBy == nation && corps.IsInBattleDefender())
-            {
-                return true;
-            }
-        }
-        return false;
+        return this.Count(corps => corps.OwnedBy == nation && corps.IsInBattleDefender()) > 0;
     }
 
     /// <summary>
