@@ -186,7 +186,14 @@ public class Province : MonoBehaviour
     /// </summary>
     public void UpdateColor()
     {
-        Color shown = !this.Terrain.Water ? this.color : this.Coast ? new Color(0.45f, 0.65f, 0.95f) : new Color(0.2f, 0.4f, 0.8f);
+        this.ShowColor(!this.Terrain.Water ? this.color : this.Coast ? new Color(0.45f, 0.65f, 0.95f) : new Color(0.2f, 0.4f, 0.8f));
+    }
+
+    /// <summary>
+    /// Shows the colour on the map, darker where the province is fogged.
+    /// </summary>
+    public void ShowColor(Color shown)
+    {
         this.SpriteRenderer.color = this.Fogged ? Color.Lerp(shown, Color.black, 0.5f) : shown;
     }
 

@@ -37,7 +37,7 @@ public class DiplomacyMapmode : Mapmode
             {
                 color = Color.Lerp(Color.red, new Color(0f, 1f, 0f), (RelationController.Instance.GetRelation(viewer, other) + 100) / 200);
             }
-            prov.SpriteRenderer.color = prov.Fogged ? Color.Lerp(color, Color.black, 0.5f) : color;
+            prov.ShowColor(color);
         }
     }
 }
