@@ -26,6 +26,7 @@ public class StartTests
     public void BackToTheMainMenuEndsTheGameAndANewOneCanStart()
     {
         HostConsole host = Play.NewRandomGame();
+        Assert.Contains("Panel_Sidemenu/Panel_Province/BtnBuild] 建设", Play.Tap(host, WorldController.Instance.GetCentralProvince(Player.Instance.Controlling)));
         host.Execute("click BtnMenu");
         host.Execute("click BtnMainMenu");
         string menu = host.Execute("click BtnYes");
@@ -37,7 +38,9 @@ public class StartTests
         host.Execute("click BtnGenerate");
         Play.Tap(host, WorldController.Instance.GetCentralProvince(WorldController.Instance.Nations[0]));
         host.Execute("click BtnPlay");
-        Assert.Contains("[Can_Game_UI_Code/Panel_Mapmode/TurnButton] 下一轮", host.Execute("screen"));
+        string game = host.Execute("screen");
+        Assert.Contains("[Can_Game_UI_Code/Panel_Mapmode/TurnButton] 下一轮", game);
+        Assert.DoesNotContain("Panel_Sidemenu", game);
         Assert.Empty(Engine.LoggedExceptions);
     }
 }

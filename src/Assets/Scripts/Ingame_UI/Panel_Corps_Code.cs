@@ -27,7 +27,11 @@ public class Panel_Corps_Code : MonoBehaviour
 
     void Update()
     {
-        if (this.dirty)
+        if (this.province == null)
+        {
+            this.gameObject.SetActive(false);
+        }
+        else if (this.dirty)
         {
             this.UpdateData();
         }

@@ -21,6 +21,17 @@ public class Panel_Province_Code : MonoBehaviour
         this.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The province is gone with its world (back to the main menu): the panel stays empty until the next click.
+    /// </summary>
+    void Update()
+    {
+        if (this.province == null)
+        {
+            this.gameObject.SetActive(false);
+        }
+    }
+
     public void Show(Province province)
     {
         this.province = province;
