@@ -59,6 +59,27 @@ public class AITests
     }
 
     [Fact]
+    public void AnAICancelsAnAllianceOnceItsRelationFallsBelowWhatItAccepts()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation player = Player.Instance.Controlling;
+        Nation ai = WorldController.Instance.Nations.Find(n => n != player);
+        foreach (GlobalAim aim in ai.GetComponents<GlobalAim>())
+        {
+            Object.DestroyImmediate(aim);
+        }
+        RelationController.Instance.SetRelation(ai, player, 100f);
+        player.Diplomacy.Send(WorldController.Instance.PrefabContractAlliance, ai);
+        Play.NextRound(host);
+        Assert.True(player.Diplomacy.HasActive<ContractAlliance>(player, ai));
+
+        RelationController.Instance.SetRelation(ai, player, 40f);
+        Assert.Contains("他们取消了以下合同: 联盟", Play.NextRound(host));
+        Assert.False(ai.Diplomacy.HasActive<ContractAlliance>(player, ai));
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
     public void BorderQueriesFollowTheProvincesThatChangeHands()
     {
         Play.NewRandomGame();

@@ -12,6 +12,13 @@ public class AIDiplomacy : AIAbstract
 	public override void DoNextRound()
 	{
 		Nation nation = base.GetNation();
+		foreach (ContractGeneral contract in new List<ContractGeneral>(nation.Diplomacy.GetCurrentContracts_Internal()))
+		{
+			if (this.WantsToCancel(contract))
+			{
+				nation.Diplomacy.Cancel(contract);
+			}
+		}
 		foreach (Nation other in WorldController.Instance.Nations)
 		{
 			if (other == nation)
@@ -23,7 +30,7 @@ public class AIDiplomacy : AIAbstract
 				this.OfferPeace(other);
 				continue;
 			}
-			GameObject wish = this.GetWish(other);
+			GameObject wish = this.GetWishes(other).Find(w => this.CanSend(w, other));
 			if (wish != null && !this.sendQueue.Exists(entry => entry.Key == wish && entry.Value == other))
 			{
 				this.sendQueue.Add(new KeyValuePair<GameObject, Nation>(wish, other));
@@ -105,7 +112,7 @@ public class AIDiplomacy : AIAbstract
 	/// <summary>
 	/// What the AI would like to send to a nation it is not at war with, by its aims, the relation and the strength.
 	/// </summary>
-	private GameObject GetWish(Nation other)
+	private List<GameObject> GetWishes(Nation other)
 	{
 		Nation nation = base.GetNation();
 		WorldController world = WorldController.Instance;
@@ -137,7 +144,21 @@ public class AIDiplomacy : AIAbstract
 		{
 			wishes.Add(world.PrefabContractWarning);
 		}
-		return wishes.Find(wish => this.CanSend(wish, other));
+		return wishes;
+	}
+
+	/// <summary>
+	/// A running alliance or non-aggression pact that the AI would now refuse from one of the other members, or a trade
+	/// embargo of its own that it would no longer send.
+	/// </summary>
+	private bool WantsToCancel(ContractGeneral contract)
+	{
+		Nation nation = base.GetNation();
+		if (contract is ContractAlliance || contract is ContractNonAggression)
+		{
+			return contract.Members.Exists(member => member != nation && !this.WantsToAccept(new DiplomaticMessage { Sender = member, RelatedContract = contract }));
+		}
+		return contract is ContractTradeEmbargo && contract.Initiator == nation && contract.Members.Exists(member => member != nation && !this.GetWishes(member).Contains(WorldController.Instance.PrefabContractTradeEmbargo));
 	}
 
 	private bool CanSend(GameObject contract, Nation receiver)
