@@ -58,16 +58,25 @@ public class AITests
         Assert.Empty(Engine.LoggedExceptions);
     }
 
-    [Fact]
-    public void AnAICancelsAnAllianceOnceItsRelationFallsBelowWhatItAccepts()
+    /// <summary>
+    /// An AI nation other than the player's, left only with the diplomacy that its relations call for.
+    /// </summary>
+    private static Nation AINationWithoutGlobalAims(Nation player)
     {
-        HostConsole host = Play.NewRandomGame();
-        Nation player = Player.Instance.Controlling;
         Nation ai = WorldController.Instance.Nations.Find(n => n != player);
         foreach (GlobalAim aim in ai.GetComponents<GlobalAim>())
         {
             Object.DestroyImmediate(aim);
         }
+        return ai;
+    }
+
+    [Fact]
+    public void AnAICancelsAnAllianceOnceItsRelationFallsBelowWhatItAccepts()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation player = Player.Instance.Controlling;
+        Nation ai = AINationWithoutGlobalAims(player);
         RelationController.Instance.SetRelation(ai, player, 100f);
         player.Diplomacy.Send(WorldController.Instance.PrefabContractAlliance, ai);
         Play.NextRound(host);
@@ -76,6 +85,24 @@ public class AITests
         RelationController.Instance.SetRelation(ai, player, 40f);
         Assert.Contains("他们取消了以下合同: 联盟", Play.NextRound(host));
         Assert.False(ai.Diplomacy.HasActive<ContractAlliance>(player, ai));
+        Assert.Empty(Engine.LoggedExceptions);
+    }
+
+    [Fact]
+    public void AnAILiftsItsTradeEmbargoOnceTheRelationMendsWithoutCostOrANewOne()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation player = Player.Instance.Controlling;
+        Nation ai = AINationWithoutGlobalAims(player);
+        ai.Diplomacy.Send(WorldController.Instance.PrefabContractTradeEmbargo, player);
+        Assert.True(ai.Diplomacy.HasActive<ContractTradeEmbargo>(player, ai));
+
+        RelationController.Instance.SetRelation(ai, player, -45f);
+        Play.NextRound(host);
+        Assert.False(ai.Diplomacy.HasActive<ContractTradeEmbargo>(player, ai));
+        Play.NextRound(host);
+        Assert.False(ai.Diplomacy.HasActive<ContractTradeEmbargo>(player, ai));
+        Assert.True(RelationController.Instance.GetRelation(ai, player) >= -45f);
         Assert.Empty(Engine.LoggedExceptions);
     }
 

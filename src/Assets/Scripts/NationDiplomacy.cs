@@ -148,7 +148,10 @@ public class NationDiplomacy : MonoBehaviour
         foreach (Nation member in contract.Members)
         {
             this.Post(new DiplomaticMessage { Receiver = member, RelatedContract = contract, Canceled = true });
-            RelationController.Instance.AddRelation(this.GetNation(), member, -10);
+            if (contract.RelationChange > 0)
+            {
+                RelationController.Instance.AddRelation(this.GetNation(), member, -10);
+            }
         }
     }
 
