@@ -58,25 +58,12 @@ public class AITests
         Assert.Empty(Engine.LoggedExceptions);
     }
 
-    /// <summary>
-    /// An AI nation other than the player's, left only with the diplomacy that its relations call for.
-    /// </summary>
-    private static Nation AINationWithoutGlobalAims(Nation player)
-    {
-        Nation ai = WorldController.Instance.Nations.Find(n => n != player);
-        foreach (GlobalAim aim in ai.GetComponents<GlobalAim>())
-        {
-            Object.DestroyImmediate(aim);
-        }
-        return ai;
-    }
-
     [Fact]
     public void AnAICancelsAnAllianceOnceItsRelationFallsBelowWhatItAccepts()
     {
-        HostConsole host = Play.NewRandomGame();
+        HostConsole host = DiplomacyTests.NewGame();
         Nation player = Player.Instance.Controlling;
-        Nation ai = AINationWithoutGlobalAims(player);
+        Nation ai = DiplomacyTests.Ai(0);
         RelationController.Instance.SetRelation(ai, player, 100f);
         player.Diplomacy.Send(WorldController.Instance.PrefabContractAlliance, ai);
         Play.NextRound(host);
@@ -91,9 +78,9 @@ public class AITests
     [Fact]
     public void AnAILiftsItsTradeEmbargoOnceTheRelationMendsWithoutCostOrANewOne()
     {
-        HostConsole host = Play.NewRandomGame();
+        HostConsole host = DiplomacyTests.NewGame();
         Nation player = Player.Instance.Controlling;
-        Nation ai = AINationWithoutGlobalAims(player);
+        Nation ai = DiplomacyTests.Ai(0);
         ai.Diplomacy.Send(WorldController.Instance.PrefabContractTradeEmbargo, player);
         Assert.True(ai.Diplomacy.HasActive<ContractTradeEmbargo>(player, ai));
 

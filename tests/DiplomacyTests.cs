@@ -5,7 +5,7 @@ using Xunit;
 
 public class DiplomacyTests
 {
-    private static Nation Ai(int i)
+    internal static Nation Ai(int i)
     {
         return WorldController.Instance.Nations.FindAll(n => n != Player.Instance.Controlling)[i];
     }
@@ -13,7 +13,7 @@ public class DiplomacyTests
     /// <summary>
     /// A new game whose AIs have no global aims, so that no aims of their own get in the way.
     /// </summary>
-    private static HostConsole NewGame()
+    internal static HostConsole NewGame()
     {
         HostConsole host = Play.NewRandomGame();
         foreach (GlobalAim aim in WorldController.Instance.Nations.SelectMany(n => n.GetComponents<GlobalAim>()))
