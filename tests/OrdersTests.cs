@@ -55,4 +55,76 @@ public class OrdersTests
         Assert.Contains(second.GetMoveTarget(), targets);
         Assert.NotEqual(first.GetMoveTarget(), second.GetMoveTarget());
     }
+
+    private static T Order<T>(bool noGuards) where T : StrategicOrder
+    {
+        T order = Player.Instance.gameObject.AddComponent<T>();
+        order.Armytype_UseAll = !noGuards;
+        order.Armytype_NoGuards = noGuards;
+        order.Active = true;
+        return order;
+    }
+
+    [Fact]
+    public void DistributionGivesOrdersTheFittingCorpsAndKeepsEachItsShare()
+    {
+        HostConsole host = Play.NewRandomGame(14);
+        Nation me = Player.Instance.Controlling;
+        Province centre = WorldController.Instance.GetCentralProvince(me);
+        StrategicManager manager = Player.Instance.GetComponent<StrategicManager>();
+        GameObject guard = me.Production.BuildableDivisions.Find(d => d.GetComponent<Division>().DivisionName == manager.DivBorderGuard.GetComponent<Division>().DivisionName);
+        MilitaryController.Instance.CreateCorps(centre, me, new[] { Object.Instantiate(guard).GetComponent<Division>() });
+        Corps[] corps = new[] { 2, 2, 2, 3 }.Select(n => Play.Place(host, me, centre, n)).ToArray();
+
+        // the border guards come first, and the only order takes no guards
+        OrderProtectBordersTo far = Order<OrderProtectBordersTo>(true);
+        far.Target = WorldController.Instance.Nations.First(n => n != me && me.GetComponent<AIMain>().GetOwnedBorderProvincesTo(n, false).Count == 0);
+        manager.DoNextRound();
+        Assert.True(far.CorpsSet.SetEquals(corps));
+        Object.DestroyImmediate(far);
+
+        OrderCentralizeTroops first = Order<OrderCentralizeTroops>(true);
+        manager.DoNextRound();
+        Order<OrderCentralizeTroops>(true);
+        manager.DoNextRound();
+        Assert.True(first.GetMaxOrg() >= corps.Sum(c => c.GetMaxOrgLand()) / 2);
+    }
+
+    [Fact]
+    public void SpreadingSwapsAWeakCorpsOnlyOnce()
+    {
+        HostConsole host = Play.NewRandomGame();
+        Nation me = Player.Instance.Controlling;
+        Province centre = WorldController.Instance.GetCentralProvince(me);
+        Province[] targets = centre.Neighbours.Where(p => p.OwnedBy == me && !p.Terrain.Water).Take(2).ToArray();
+        Corps[] corps = new[] { 4, 4, 2, 3, 3 }.Select(n => Play.Place(host, me, centre, n)).ToArray();
+        for (int i = 0; i < corps.Length; i++)
+        {
+            MilitaryController.Instance.GiveOrderMove(corps[i], targets[i < 3 ? 0 : 1]);
+        }
+
+        Player.Instance.GetComponent<StrategicManager>().SpreadCorps(corps, new HashSet<Province>(targets));
+
+        Assert.Equal(new[] { targets[1], targets[0], targets[0], targets[0], targets[1] }, corps.Select(c => c.GetMoveTarget()));
+    }
+
+    [Fact]
+    public void DefendingLandsFromTheSeaOnlyWithItsOwnFleets()
+    {
+        HostConsole host = DiplomacyTests.NewGame();
+        Nation me = Player.Instance.Controlling, foe = DiplomacyTests.Ai(0);
+        Province lost = WorldController.Instance.GetOwnedProvinces(me).First(p => p.IsBeach() && p.Neighbours.Any(n => n.OwnedBy == me && !n.Terrain.Water));
+        Province sea = lost.Neighbours.First(n => n.Terrain.Water);
+        me.Diplomacy.Send(WorldController.Instance.PrefabContractWar, foe);
+        WorldController.Instance.SetProvinceController(lost, foe);
+        Play.Place(host, foe, lost);
+        Play.Place(host, DiplomacyTests.Ai(1), sea, 10);
+        Corps fleet = MilitaryController.Instance.CreateCorps(sea, me, new[] { Object.Instantiate(me.Production.BuildableDivisions[0]).GetComponent<Division>() });
+        OrderDefendNation order = Order<OrderDefendNation>(false);
+        order.CorpsSet.Add(Play.Place(host, me, lost.Neighbours.First(n => n.OwnedBy == me && !n.Terrain.Water)));
+
+        order.DoNextRound();
+
+        Assert.False(fleet.HasMoveOrder());
+    }
 }

@@ -120,7 +120,7 @@ public class StrategicManager : MonoBehaviour
 		{
 			if (c.HasMoveOrder() || c.IsInBattle() || c.Surrendered || c.GetOrg() <= 0f)
 				AvailableCorpses.Remove(c);
-			if (ProvinceOrgs.ContainsKey(c.GetPlace()) && targetProvinces.Contains(c.GetPlace()) && !c.HasMoveOrder())
+			else if (ProvinceOrgs.ContainsKey(c.GetPlace()) && targetProvinces.Contains(c.GetPlace()) && !c.HasMoveOrder())
 			{
 				float orgOfC = c.GetMaxOrgLand();
 				if (ProvinceOrgs[c.GetPlace()] - orgOfC < orgsOnEachProvince)
@@ -207,6 +207,7 @@ public class StrategicManager : MonoBehaviour
 										ProvinceCorps[pStrong].Add(strongestCorpsInWeak); 
 										ProvinceCorps[pWeak].Add(cStrong);
 										ProvinceCorps[pWeak].Remove(strongestCorpsInWeak);
+										strongestCorpsInWeak = null;
 									}
 								}
 								
@@ -343,21 +344,23 @@ public class StrategicManager : MonoBehaviour
 					}
 					
 					// Check if the corp is a border guard. If so, check if the order accepts border guards and add to corps
+					Corps guard = AvailableCorps.Find(c => BorderGuards.Contains(c));
 					if (order.Armytype_GuardsOnly)
-						if (BorderGuards.Contains(AvailableCorps[0]))
+						if (guard != null)
 						{
-							order.CorpsSet.Add(AvailableCorps[0]);
-							AvailableCorps.RemoveAt(0);
+							order.CorpsSet.Add(guard);
+							AvailableCorps.Remove(guard);
 							tmpOrders.Remove(order);
 							TriedToCorps = true;
 						}
 
 					// Check if the corp is no border guard. If so, check if the order accepts border guards and add to corps
+					Corps noGuard = AvailableCorps.Find(c => !BorderGuards.Contains(c));
 					if (order.Armytype_NoGuards)
-						if (!BorderGuards.Contains(AvailableCorps[0]))
+						if (noGuard != null)
 						{
-							order.CorpsSet.Add(AvailableCorps[0]);
-							AvailableCorps.RemoveAt(0);
+							order.CorpsSet.Add(noGuard);
+							AvailableCorps.Remove(noGuard);
 							tmpOrders.Remove(order);
 							TriedToCorps = true;
 						}
@@ -382,6 +385,7 @@ public class StrategicManager : MonoBehaviour
 									{
 										order2.CorpsSet.Remove(c);
 										order.CorpsSet.Add(c);
+										org2 = order2.GetMaxOrg();
 										if (order.GetMaxOrg() >= OrgDictionary[order])
 											break;
 									}

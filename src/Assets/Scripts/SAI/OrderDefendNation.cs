@@ -146,7 +146,7 @@ public class OrderDefendNation : StrategicOrder
                     {
                         foreach (Corps corps in neighbourProvince.GetCorpsArray())
                         {
-                            if (!corps.IsInBattle() && !corps.Surrendered)
+                            if (corps.OwnedBy == GetNation() && !corps.IsInBattle() && !corps.Surrendered)
                                 land += corps.GetOrg();
                         }
                     }
@@ -156,7 +156,7 @@ public class OrderDefendNation : StrategicOrder
                         {
                             foreach (Corps corps in neighbourProvince.GetCorpsArray())
                             {
-                                if (!corps.IsInBattle() && !corps.Surrendered)
+                                if (corps.OwnedBy == GetNation() && !corps.IsInBattle() && !corps.Surrendered)
                                     sea += corps.GetOrg();
                             }
                         }
