@@ -94,6 +94,7 @@ public class DiplomacyTests
         Assert.Contains("他们给我们提供了一份外交合同: 联盟", host.Execute("screen"));
         host.Execute("click BtnAccept");
         Assert.True(player.Diplomacy.HasActive<ContractAlliance>(player, first));
+        Assert.Equal(Panel_Requests.Instance.PrefabEntry.transform.localPosition, Panel_Requests.Instance.GetShownRequests()[0].transform.localPosition);
         host.Execute("click RequestEntry(Clone)");
         host.Execute("click BtnDecline");
         Assert.Equal(95, RelationController.Instance.GetRelation(player, second));

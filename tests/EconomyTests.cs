@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class EconomyTests
@@ -61,6 +62,9 @@ public class EconomyTests
         float income = nation.ResourceMoney.GetComponent<Resource>().ProductionPerRound;
         host.Execute("click BtnMenu");
         host.Execute("click BtnResearch");
+        GridLayoutGroup grid = PopupResearch.Instance.Grid.GetComponent<GridLayoutGroup>();
+        int rows = (grid.transform.childCount + 2) / 3;
+        Assert.True(rows * (grid.cellSize.y + grid.spacing.y) - grid.spacing.y + grid.padding.top + grid.padding.bottom <= grid.GetComponent<RectTransform>().rect.height);
         Assert.Contains("TechGridElement(Clone)] > 平原防御 0/2 (锁定)", host.Execute("click TechGridElement(Clone)#7"));
         Assert.DoesNotContain("BtnResearch", host.Execute("screen"));
         Assert.Contains("TechGridElement(Clone)] > 进攻战术 0/3", host.Execute("click TechGridElement(Clone)#5"));

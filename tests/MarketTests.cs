@@ -60,6 +60,9 @@ public class MarketTests
         host.Execute("click BtnMarket");
 
         host.Execute("click BtnNewOffer");
+        host.Execute("type InputAmountToSell ");
+        host.Execute("click BtnCreate"); // no amount: no offer
+        Assert.Equal(new[] { aiOffer }, MarketController.Instance.Offers);
         host.Execute("type InputAmountToSell 5");
         host.Execute("click BtnCreate");
         host.Execute("click BtnNewOffer"); // the same again: merged into the first

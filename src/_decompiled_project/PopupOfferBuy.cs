@@ -30,7 +30,7 @@ public class PopupOfferBuy : PopupGeneral
 		{
 			InputBuy.text = InputBuy.text.Replace("-", string.Empty);
 		}
-		float num = float.Parse(InputBuy.text);
+		float.TryParse(InputBuy.text, out float num);
 		if (num > offer.MaxUnits)
 		{
 			num = offer.MaxUnits;

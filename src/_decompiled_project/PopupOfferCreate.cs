@@ -105,6 +105,10 @@ public class PopupOfferCreate : PopupGeneral
 
 	public void Create_Click()
 	{
+		if (!float.TryParse(InputAmountToSell.text, out float amount))
+		{
+			return;
+		}
 		if (offer == null)
 		{
 			offer = MarketController.Instance.CreateOffer();
@@ -116,7 +120,7 @@ public class PopupOfferCreate : PopupGeneral
 			offer = similarOffers[0];
 		}
 		offer.Seller = nation;
-		offer.MaxUnits = float.Parse(InputAmountToSell.text);
+		offer.MaxUnits = amount;
 		offer.CostsPerUnit = 1f;
 		foreach (Toggle toggle in TogglesSell.ActiveToggles())
 		{

@@ -32,11 +32,13 @@ public class PopupPeace : PopupGeneral
 	{
 		if (!string.IsNullOrEmpty(TakeResources.text))
 		{
-			TakeResources.text = Mathf.Clamp(int.Parse(TakeResources.text), 0, 100).ToString("0");
+			int.TryParse(TakeResources.text, out int take);
+			TakeResources.text = Mathf.Clamp(take, 0, 100).ToString("0");
 		}
 		if (!string.IsNullOrEmpty(ClaimProvinces.text))
 		{
-			ClaimProvinces.text = Mathf.Clamp(int.Parse(ClaimProvinces.text), 0, MaxClaimableProvinces).ToString("0");
+			int.TryParse(ClaimProvinces.text, out int claim);
+			ClaimProvinces.text = Mathf.Clamp(claim, 0, MaxClaimableProvinces).ToString("0");
 		}
 		BtnSendConditionsTxt.text = "和平条件 (要求 " + GetRequiredScore().ToString("0") + "%)";
 	}
@@ -61,6 +63,7 @@ public class PopupPeace : PopupGeneral
 		ContractPeace contractPeace = CreatePeace();
 		contractPeace.WhitePeace = true;
 		Player.Instance.Controlling.Diplomacy.Send(contractPeace.gameObject, Target);
+		Object.Destroy(contractPeace.gameObject);
 		Close();
 	}
 

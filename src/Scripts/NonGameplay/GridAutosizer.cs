@@ -23,13 +23,13 @@ public class GridAutosizer : MonoBehaviour
         if (glg.constraint == GridLayoutGroup.Constraint.FixedColumnCount)
         {
             xc = glg.constraintCount;
-            yc = glg.transform.childCount / xc;
+            yc = (glg.transform.childCount + xc - 1) / xc;
         }
 
         if (glg.constraint == GridLayoutGroup.Constraint.FixedRowCount)
         {
             yc = glg.constraintCount;
-            xc = glg.transform.childCount / yc;
+            xc = (glg.transform.childCount + yc - 1) / yc;
         }
 
         glg.padding = new RectOffset((int)PaddingAllSides, (int)PaddingAllSides, (int)PaddingAllSides, (int)PaddingAllSides);

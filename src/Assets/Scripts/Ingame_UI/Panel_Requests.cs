@@ -73,6 +73,10 @@ public class Panel_Requests : MonoBehaviour
                 this.entries.Remove(entry);
             }
         }
+        for (int i = 0; i < this.entries.Count; i++)
+        {
+            this.entries[i].transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * i, 0);
+        }
         if (this.entries.Count == 0)
         {
             this.gameObject.SetActive(false);
