@@ -59,7 +59,7 @@ public class Province : MonoBehaviour
                 selectedProvince.selected = false;
             }
             this.selected = value;
-            selectedProvince = value ? this : null;
+            selectedProvince = value ? this : selectedProvince == this ? null : selectedProvince;
         }
     }
 

@@ -578,7 +578,7 @@ public class WorldController : MonoBehaviour, XMLManageable
         Panel_Mapmode_Code.Instance.TurnButton.interactable = false;
         if (Player.Instance.Demo_Mode == true)
         {
-            if (this.AdsTimer == null || (this.AdsTimer != null && this.AdsTimer.Elapsed.Minutes >= 5))
+            if (this.AdsTimer == null || (this.AdsTimer != null && this.AdsTimer.Elapsed.TotalMinutes >= 5))
             {
                 if (Advertisement.IsReady())
                 {

@@ -59,7 +59,7 @@ public class BattleParticles : MonoBehaviour
                 Arrow.SetActive(true);
             }
 
-            ArrowColorT += ArrowColorFactor * 1.0f * Time.deltaTime;
+            ArrowColorT += ArrowColorFactor * 1.0f * (2.0f / 60.0f);
 
             ArrowColorT = Mathf.Clamp(ArrowColorT, 0.0f, 1.0f);
 
@@ -90,7 +90,7 @@ public class BattleParticles : MonoBehaviour
     {
         if (EffectLight.gameObject.activeSelf && LightActive)
         {
-            EffectLight.intensity += LightFactor * 25.0f * 1.5f * Time.deltaTime;
+            EffectLight.intensity += LightFactor * 25.0f * 1.5f * (2.0f / 60.0f);
 
             EffectLight.intensity = Mathf.Clamp(EffectLight.intensity, 0.0f, MaxIntensity);
 

@@ -30,7 +30,7 @@ public class CamTouchZoom : MonoBehaviour
                 firstDistance = (touch2Pos - touch1Pos).magnitude;
                 firstCamZoom = Camera.orthographicSize;
             }
-            if (Input.touchCount < 1)
+            if (Input.touchCount < 2)
             {
                 Can_Game_UI_Code.Instance.IsZooming = false;
             }

@@ -194,7 +194,7 @@ public class AIDiplomacy : AIAbstract
 	{
 		foreach (T aim in base.GetComponents<T>())
 		{
-			if (aim.TargetNation == target)
+			if (aim.TargetNation == target && !aim.IsObsolete())
 			{
 				return true;
 			}

@@ -269,6 +269,7 @@ public class AIProduction : AIAbstract
 			{
 				break;
 			}
+			list3 = new List<Division>(list3);
 			List<Division> list4 = new List<Division>();
 			foreach (Division division in new List<Division>(list3))
 			{

@@ -142,7 +142,7 @@ public class AITrading : AIAbstract
 			}
 			if (list != null)
 			{
-				for (int i = 0; i < list.Count; i++)
+				while (list.Count > 0)
 				{
 					MarketOffer marketOffer2 = list[UnityEngine.Random.Range(0, list.Count)];
 					Resource resourceByName3 = this.GetNation().GetResourceByName(marketOffer2.Offering.ResourceName);

@@ -25,7 +25,7 @@ public class PopupStats : PopupGeneral
         for (int i = 0; i < nations.Count; i++)
         {
             GameObject entry = Instantiate(this.PrefabEntry);
-            entry.transform.SetParent(this.List.transform);
+            entry.transform.SetParent(this.List.transform, false);
             entry.transform.localPosition = new Vector3(0, -45 * i, 0);
             Image flag = entry.transform.Find("Flag").GetComponent<Image>();
             nations[i].ShowFlag(flag);
