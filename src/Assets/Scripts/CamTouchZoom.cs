@@ -35,7 +35,7 @@ public class CamTouchZoom : MonoBehaviour
                 Can_Game_UI_Code.Instance.IsZooming = false;
             }
 
-            float camorthho = Camera.orthographicSize;
+            float oldOrthoSize = Camera.orthographicSize;
 
             if (Can_Game_UI_Code.Instance.IsZooming && Input.touchCount >= 2)
             {
@@ -43,9 +43,9 @@ public class CamTouchZoom : MonoBehaviour
                 Vector3 point2 = Input.GetTouch(1).position;
 
                 float distance = (point2 - point1).magnitude;
-                float percent = firstDistance / distance;
+                float scale = firstDistance / distance;
 
-                Camera.orthographicSize = Mathf.Clamp(firstCamZoom * percent, 1.5f, 10f);
+                Camera.orthographicSize = Mathf.Clamp(firstCamZoom * scale, 1.5f, 10f);
                 MainCamera.Instance.UpdateBackground();
             }
 
@@ -65,13 +65,13 @@ public class CamTouchZoom : MonoBehaviour
                 Camera.orthographicSize = Mathf.Clamp(Camera.orthographicSize, 1.5f, 10f);
             }
 
-            if (camorthho != Camera.orthographicSize)
+            if (oldOrthoSize != Camera.orthographicSize)
             {
                 MainCamera.Instance.UpdateBackground();
             }
 
             //Update Mipmap
-            float oldT = (camorthho - 1.5f) / (10.0f - 1.5f);
+            float oldT = (oldOrthoSize - 1.5f) / (10.0f - 1.5f);
             float newT = (Camera.orthographicSize - 1.5f) / (10.0f - 1.5f);
 
             //ZOOMING OUT
