@@ -166,10 +166,10 @@ public class BattleParticles : MonoBehaviour
 
     public void SetPSActive(bool active)
     {
-        List<ParticleSystem> lists = new List<ParticleSystem>(GetComponentsInChildren<ParticleSystem>());
-        lists.Add(PSystem);
+        List<ParticleSystem> particleSystems = new List<ParticleSystem>(GetComponentsInChildren<ParticleSystem>());
+        particleSystems.Add(PSystem);
 
-        foreach (ParticleSystem ps in lists)
+        foreach (ParticleSystem ps in particleSystems)
         {
             if (!active)
             {
