@@ -108,15 +108,15 @@ public class Battle : MonoBehaviour, XMLManageable
                     Division targetDivision = GetRandomAbleDivision(targetCorps);
                     if (targetDivision != null)
                     {
-                        var perc = UnityEngine.Random.Range(0.75f, 1.25f);
+                        var randomFactor = UnityEngine.Random.Range(0.75f, 1.25f);
                         float attackDamage = 0.0f;
                         if (targetDivision.HardTarget)
                         {
-                            attackDamage = division.HardAttack * perc;
+                            attackDamage = division.HardAttack * randomFactor;
                         }
                         else
                         {
-                            attackDamage = division.SoftAttack * perc;
+                            attackDamage = division.SoftAttack * randomFactor;
                         }
 
                         if (attackDamage == 0.0f)
