@@ -17,9 +17,9 @@ public class Statistics : MonoBehaviour
         int divisions = WorldController.Instance.CountDivisionsOf(nation);
         float industry = nation.ResourceIndustry.GetComponent<Resource>().Amount;
         int levels = 0;
-        foreach (GameObject item in nation.Research.Technologies)
+        foreach (GameObject technology in nation.Research.Technologies)
         {
-            levels += item.GetComponent<Technology>().Level;
+            levels += technology.GetComponent<Technology>().Level;
         }
         this.Rating = provinces * 10 + divisions * 5 + industry * 2 + levels * 3;
     }
