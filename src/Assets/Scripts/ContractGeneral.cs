@@ -35,9 +35,6 @@ public class ContractGeneral : MonoBehaviour
     }
 
     /// <summary>
-    /// Not to oneself, not while a contract of this kind binds the two, not while one of them waits for an answer to one.
-    /// </summary>
-    /// <summary>
     /// Hands the share of one nation's tradable resources over to the other.
     /// </summary>
     protected static void HandOver(Nation from, Nation to, float share)
@@ -50,6 +47,9 @@ public class ContractGeneral : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Not to oneself, not while a contract of this kind binds the two, not while one of them waits for an answer to one.
+    /// </summary>
     public virtual bool CanBeSent(Nation sender, Nation receiver)
     {
         if (sender == receiver)
