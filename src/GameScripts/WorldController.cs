@@ -508,15 +508,15 @@ public class WorldController : MonoBehaviour, XMLManageable
             Destroy(item);
         }
         this.borders.Clear();
-        foreach (var item2 in this.Provinces)
+        foreach (var province in this.Provinces)
         {
-            item2.GetBorderPositions(out List<Vector2> positions, out List<Vector3> rotations,
+            province.GetBorderPositions(out List<Vector2> positions, out List<Vector3> rotations,
                 out List<Vector3> scales, out List<Color> colors);
             //Render the borders
             for (int i = 0; i < positions.Count; i++)
             {
-                GameObject border = Instantiate(PrefabBorder, item2.transform.position, Quaternion.identity);
-                border.transform.SetParent(item2.transform);
+                GameObject border = Instantiate(PrefabBorder, province.transform.position, Quaternion.identity);
+                border.transform.SetParent(province.transform);
                 border.transform.localPosition = positions[i];
                 border.transform.localScale = scales[i];
                 border.transform.Rotate(rotations[i].x, rotations[i].y, rotations[i].z);
@@ -602,8 +602,8 @@ public class WorldController : MonoBehaviour, XMLManageable
         //Decline all non-pendingable diplomatic messages
         if (Player.Instance.Controlling != null)
         {
-            List<RequestEntry> delegates = Panel_Requests.Instance.GetShownRequests();
-            foreach (var item in delegates)
+            List<RequestEntry> shownRequests = Panel_Requests.Instance.GetShownRequests();
+            foreach (var item in shownRequests)
             {
                 if (item.LinkedMessage != null && (item.LinkedMessage.IsOffer || item.LinkedMessage.IsInvitation) && item.LinkedMessage.RelatedContract.NotDeniable == false && item.LinkedMessage.AlreadyProcessed == false)
                 {
@@ -636,7 +636,7 @@ public class WorldController : MonoBehaviour, XMLManageable
         //Einheiten die sich bewegen,
         foreach (var nation in this.Nations)
         {
-            bool invalidateMap = false;
+            bool mapInitialized = false;
             foreach (var corps in this.corpsList)
             {
                 if (corps.OwnedBy == nation)
@@ -647,12 +647,12 @@ public class WorldController : MonoBehaviour, XMLManageable
                         if (corps.GetMoveTarget().AbandonedBy(corps.OwnedBy) == false)
                         {
                             hasMoveOrder = true;
-                            if (invalidateMap == false)
+                            if (mapInitialized == false)
                             {
                                 if (corps.WorldIsDirty == true || Pathfinder.GetLastPerspective() != corps.OwnedBy) //Only reinitialize if it was never initialized or if something has changed!
                                 {
                                     corps.WorldIsDirty = true;
-                                    invalidateMap = true;
+                                    mapInitialized = true;
                                     Pathfinder.InitializeMap(corps.OwnedBy);
                                 }
                             }
@@ -898,9 +898,9 @@ public class WorldController : MonoBehaviour, XMLManageable
                                     toDeleteMsg.Add(message);
                                 }
                             }
-                            foreach (var update in toDeleteMsg)
+                            foreach (var message in toDeleteMsg)
                             {
-                                item.Diplomacy.OutgoingMessages.Remove(update);
+                                item.Diplomacy.OutgoingMessages.Remove(message);
                             }
                         }
                         UnityEngine.Object.Destroy(contract.gameObject);
@@ -1139,8 +1139,8 @@ public class WorldController : MonoBehaviour, XMLManageable
         this.CurrentMapmode = mapmode;
         if (showTooltip)
         {
-            RectTransform compare = Can_Tooltips.Instance.GetComponent<RectTransform>();
-            Can_Tooltips.Instance.CreateTooltipXY(mapmode.GetComponent<Mapmode>().Tooltip, compare.rect.width / 2, 100, compare.rect.width * 0.5f, 50, 2.5f, 0.5f);
+            RectTransform tooltipsRect = Can_Tooltips.Instance.GetComponent<RectTransform>();
+            Can_Tooltips.Instance.CreateTooltipXY(mapmode.GetComponent<Mapmode>().Tooltip, tooltipsRect.rect.width / 2, 100, tooltipsRect.rect.width * 0.5f, 50, 2.5f, 0.5f);
         }
     }
 
@@ -1200,13 +1200,13 @@ public class WorldController : MonoBehaviour, XMLManageable
     {
         var go = Object.Instantiate(this.PrefabInfoMessage);
         go.transform.SetParent(this.transform);
-        InfoMessage comp = go.GetComponent<InfoMessage>();
-        comp.HideIfPlayerIsRelated = hideIfPlayerIsRelated;
-        comp.Content = content;
-        comp.RelatedNations.AddRange(nations);
-        comp.IsNewsItem = showAsNewsItem;
+        InfoMessage infoMessage = go.GetComponent<InfoMessage>();
+        infoMessage.HideIfPlayerIsRelated = hideIfPlayerIsRelated;
+        infoMessage.Content = content;
+        infoMessage.RelatedNations.AddRange(nations);
+        infoMessage.IsNewsItem = showAsNewsItem;
 
-        this.InfoMessages.Add(comp);
+        this.InfoMessages.Add(infoMessage);
     }
 
     public Province GetCentralProvince(Nation nation)
@@ -1293,9 +1293,9 @@ public class WorldController : MonoBehaviour, XMLManageable
         {
             this.NationsOwnedProvinces[item].Remove(prov);
         }
-        foreach (Province nachbar in this.Provinces)
+        foreach (Province otherProv in this.Provinces)
         {
-            nachbar.Neighbours.Remove(prov);
+            otherProv.Neighbours.Remove(prov);
         }
         Destroy(prov.gameObject);
     }
@@ -1312,9 +1312,9 @@ public class WorldController : MonoBehaviour, XMLManageable
             MilitaryController.Instance.DeleteCorps(corps);
         }
 
-        foreach (GameObject odering in toDelete.Production.CurrentlyBuilding)
+        foreach (GameObject building in toDelete.Production.CurrentlyBuilding)
         {
-            Destroy(odering);
+            Destroy(building);
         }
         toDelete.Production.CurrentlyBuilding.Clear();
         foreach (GameObject divisionToPlace in toDelete.Production.PlacableDivisions)
@@ -1493,15 +1493,15 @@ public class WorldController : MonoBehaviour, XMLManageable
                 {
                     Province from = path[i];
                     Province to = path[i + 1];
-                    int amount = 4;
+                    int segments = 4;
                     Vector3 difference = to.transform.position - from.transform.position;
-                    for (int j = 1; j < amount; j++)
+                    for (int j = 1; j < segments; j++)
                     {
                         GameObject waypoint = Instantiate(this.PrefabWaypoint);
                         waypoint.GetComponent<Waypoint>().LinkedCorps = corps;
                         waypoint.SetActive(true);
                         waypoint.transform.SetParent(this.ContainerWaypoints.transform);
-                        if (j == amount - 1 && i == path.Count - 2)
+                        if (j == segments - 1 && i == path.Count - 2)
                         {
                             waypoint.GetComponent<SpriteRenderer>().sprite = waypoint.GetComponent<Waypoint>().SpriteArrow;
                             waypoint.transform.localScale = new Vector3(0.5f, 0.5f, 1);
@@ -1518,8 +1518,8 @@ public class WorldController : MonoBehaviour, XMLManageable
                             }
                         }
                         waypoint.GetComponent<SpriteRenderer>().color = color;
-                        float steps = j / ((float)amount - 1);
-                        waypoint.transform.position = from.transform.position + difference * steps;
+                        float progress = j / ((float)segments - 1);
+                        waypoint.transform.position = from.transform.position + difference * progress;
                     }
                 }
             }
@@ -1571,20 +1571,20 @@ public class WorldController : MonoBehaviour, XMLManageable
 
                 if (shown == true)
                 {
-                    int amount = item.Divisions.Count;
+                    int divisions = item.Divisions.Count;
                     foreach (var other in positionsAndCorps[pos])
                     {
                         if (other != item && other.transform.parent == item.transform.parent)
                         {
                             other.transform.position = other.transform.parent.position;
-                            amount += other.Divisions.Count;
+                            divisions += other.Divisions.Count;
                             if (other.ArmySymbol.gameObject.activeSelf == true)
                             {
                                 other.ArmySymbol.gameObject.SetActive(false);
                             }
                         }
                     }
-                    item.ArmySymbol.SetText(amount.ToString());
+                    item.ArmySymbol.SetText(divisions.ToString());
                 }
             }
         }
