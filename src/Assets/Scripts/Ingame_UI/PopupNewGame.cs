@@ -110,10 +110,10 @@ public class PopupNewGame : PopupGeneral
 			UpdateScenarios();
 		}
 		Rect rect = RenderPanelRectT.rect;
-		float num = rect.width / rect.height;
-		if (num != PreviewCamera.CameraInstance.aspect)
+		float aspect = rect.width / rect.height;
+		if (aspect != PreviewCamera.CameraInstance.aspect)
 		{
-			PreviewCamera.CameraInstance.aspect = num;
+			PreviewCamera.CameraInstance.aspect = aspect;
 		}
 		bool flag = false;
 		if ((bool)SelectedScenario)
@@ -139,16 +139,15 @@ public class PopupNewGame : PopupGeneral
 		ScenarioEntries.Clear();
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.LoadXml((Resources.Load("scenarios") as TextAsset).text);
-		XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("scenarios");
-		foreach (XmlElement childNode in elementsByTagName[0].ChildNodes)
+		foreach (XmlElement scenarioElement in xmlDocument.GetElementsByTagName("scenarios")[0].ChildNodes)
 		{
-			GameObject obj = Object.Instantiate(PrefabScenarioEntry);
-			obj.transform.SetParent(PrefabScenarioEntry.transform.parent);
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.zero;
-			obj.SetActive(true);
-			obj.GetComponent<ScenarioEntry>().ParseFromXML(childNode);
-			ScenarioEntries.Add(obj.GetComponent<ScenarioEntry>());
+			GameObject entryObject = Object.Instantiate(PrefabScenarioEntry);
+			entryObject.transform.SetParent(PrefabScenarioEntry.transform.parent);
+			entryObject.transform.localScale = Vector3.one;
+			entryObject.transform.localPosition = Vector3.zero;
+			entryObject.SetActive(true);
+			entryObject.GetComponent<ScenarioEntry>().ParseFromXML(scenarioElement);
+			ScenarioEntries.Add(entryObject.GetComponent<ScenarioEntry>());
 		}
 		menuUpdated = true;
 	}
@@ -194,9 +193,9 @@ public class PopupNewGame : PopupGeneral
 		WorldController.Instance.SwitchEcoView(on: false, null);
 		WorldController.Instance.SwitchMapmode(WorldController.Instance.MapmodePolitical, null, showTooltip: false);
 		WorldController.Instance.CenterCameraOn(MainCamera.CameraInstance, selectedNation);
-		foreach (Province item in WorldController.Instance.Provinces)
+		foreach (Province province in WorldController.Instance.Provinces)
 		{
-			item.gameObject.AddComponent<ProvinceMouseController>();
+			province.gameObject.AddComponent<ProvinceMouseController>();
 		}
 		Player.Instance.Controlling = selectedNation;
 		Player.Instance.Controlling.SetAI(AI: false);
