@@ -30,13 +30,13 @@ public class PopupOfferBuy : PopupGeneral
 		{
 			InputBuy.text = InputBuy.text.Replace("-", string.Empty);
 		}
-		float.TryParse(InputBuy.text, out float num);
-		if (num > offer.MaxUnits)
+		float.TryParse(InputBuy.text, out float amount);
+		if (amount > offer.MaxUnits)
 		{
-			num = offer.MaxUnits;
-			InputBuy.text = num.ToString("0.00");
+			amount = offer.MaxUnits;
+			InputBuy.text = amount.ToString("0.00");
 		}
-		TxtPriceTotal.text = "(总花费: " + offer.CostsPerUnit * num + ")";
+		TxtPriceTotal.text = "(总花费: " + offer.CostsPerUnit * amount + ")";
 	}
 
 	public void Show(Nation nation, MarketOffer offer)
@@ -52,10 +52,10 @@ public class PopupOfferBuy : PopupGeneral
 	public void Buy_Click()
 	{
 		InputBuy.DeactivateInputField();
-		Nation nation = null;
+		Nation seller = null;
 		if (MarketController.Instance.CanBuy(offer, float.Parse(InputBuy.text), this.nation, true, true))
 		{
-			nation = offer.Seller;
+			seller = offer.Seller;
 			MarketController.Instance.LetBuy(offer, float.Parse(InputBuy.text), this.nation);
 		}
 		else
@@ -64,9 +64,9 @@ public class PopupOfferBuy : PopupGeneral
 			return;
 		}
 		this.nation.UpdateNationalResources();
-		if ((bool)nation)
+		if ((bool)seller)
 		{
-			nation.UpdateNationalResources();
+			seller.UpdateNationalResources();
 		}
 		Panel_Nation_Code.Instance.Show(Player.Instance.Controlling);
 		PopupMarket.Instance.Show(Player.Instance.Controlling);
