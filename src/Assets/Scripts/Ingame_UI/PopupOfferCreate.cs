@@ -47,29 +47,29 @@ public class PopupOfferCreate : PopupGeneral
 		{
 			WindowCaption.text = "编辑报价";
 			BtnCreateCaption.text = "更新";
-			foreach (Toggle toggles in TogglesSellList)
+			foreach (Toggle toggle in TogglesSellList)
 			{
-				if (toggles.transform.Find("Label").GetComponent<Text>().text == offer.Offering.ResourceName)
+				if (toggle.transform.Find("Label").GetComponent<Text>().text == offer.Offering.ResourceName)
 				{
-					toggles.isOn = true;
+					toggle.isOn = true;
 					break;
 				}
-				if (toggles.transform.Find("Label").GetComponent<Text>().text == "材料" && offer.Offering.Material)
+				if (toggle.transform.Find("Label").GetComponent<Text>().text == "材料" && offer.Offering.Material)
 				{
-					toggles.isOn = true;
+					toggle.isOn = true;
 					break;
 				}
 			}
-			foreach (Toggle togglesPrice in TogglesPriceList)
+			foreach (Toggle togglePrice in TogglesPriceList)
 			{
-				if (togglesPrice.transform.Find("Label").GetComponent<Text>().text == offer.WannaHave.ResourceName)
+				if (togglePrice.transform.Find("Label").GetComponent<Text>().text == offer.WannaHave.ResourceName)
 				{
-					togglesPrice.isOn = true;
+					togglePrice.isOn = true;
 					break;
 				}
-				if (togglesPrice.transform.Find("Label").GetComponent<Text>().text == "材料" && offer.WannaHave.Material)
+				if (togglePrice.transform.Find("Label").GetComponent<Text>().text == "材料" && offer.WannaHave.Material)
 				{
-					togglesPrice.isOn = true;
+					togglePrice.isOn = true;
 					break;
 				}
 			}
@@ -80,14 +80,14 @@ public class PopupOfferCreate : PopupGeneral
 
 	private void DebugDropdowns(GameObject start)
 	{
-		foreach (Transform item in start.transform)
+		foreach (Transform child in start.transform)
 		{
-			Canvas component = item.GetComponent<Canvas>();
-			if ((bool)component && component.overrideSorting)
+			Canvas canvas = child.GetComponent<Canvas>();
+			if ((bool)canvas && canvas.overrideSorting)
 			{
-				component.overrideSorting = false;
+				canvas.overrideSorting = false;
 			}
-			DebugDropdowns(item.gameObject);
+			DebugDropdowns(child.gameObject);
 		}
 	}
 
@@ -145,25 +145,25 @@ public class PopupOfferCreate : PopupGeneral
 				offer.Offering = nation.ResourceMoney.GetComponent<Resource>();
 			}
 		}
-		foreach (Toggle toggle2 in TogglesPrice.ActiveToggles())
+		foreach (Toggle togglePrice in TogglesPrice.ActiveToggles())
 		{
-			if (!toggle2.isOn)
+			if (!togglePrice.isOn)
 			{
 				continue;
 			}
-			if (toggle2.transform.Find("Label").GetComponent<Text>().text == "金属")
+			if (togglePrice.transform.Find("Label").GetComponent<Text>().text == "金属")
 			{
 				offer.WannaHave = nation.ResourceMetal.GetComponent<Resource>();
 			}
-			if (toggle2.transform.Find("Label").GetComponent<Text>().text == "石油")
+			if (togglePrice.transform.Find("Label").GetComponent<Text>().text == "石油")
 			{
 				offer.WannaHave = nation.ResourceOil.GetComponent<Resource>();
 			}
-			if (toggle2.transform.Find("Label").GetComponent<Text>().text == "材料")
+			if (togglePrice.transform.Find("Label").GetComponent<Text>().text == "材料")
 			{
 				offer.WannaHave = nation.ResourceMaterial.GetComponent<Resource>();
 			}
-			if (toggle2.transform.Find("Label").GetComponent<Text>().text == "金钱")
+			if (togglePrice.transform.Find("Label").GetComponent<Text>().text == "金钱")
 			{
 				offer.WannaHave = nation.ResourceMoney.GetComponent<Resource>();
 			}
