@@ -121,23 +121,21 @@ public class PopupPeace : PopupGeneral
 
 	private ContractPeace CreatePeace()
 	{
-		GameObject obj = Object.Instantiate(WorldController.Instance.PrefabContractPeace);
-		ContractPeace component = obj.GetComponent<ContractPeace>();
-		return component;
+		return Object.Instantiate(WorldController.Instance.PrefabContractPeace).GetComponent<ContractPeace>();
 	}
 
 	private int GetRequiredScore()
 	{
-		float num = 0f;
+		float demandShare = 0f;
 		if (!string.IsNullOrEmpty(ClaimProvinces.text))
 		{
-			num += float.Parse(ClaimProvinces.text) / (float)WorldController.Instance.CountOwnedProvinces(Target);
+			demandShare += float.Parse(ClaimProvinces.text) / (float)WorldController.Instance.CountOwnedProvinces(Target);
 		}
 		if (!string.IsNullOrEmpty(TakeResources.text))
 		{
-			num += float.Parse(TakeResources.text) / 100f;
+			demandShare += float.Parse(TakeResources.text) / 100f;
 		}
-		num = Mathf.Clamp01(num);
-		return (int)(num * 100f);
+		demandShare = Mathf.Clamp01(demandShare);
+		return (int)(demandShare * 100f);
 	}
 }
