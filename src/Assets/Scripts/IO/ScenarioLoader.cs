@@ -47,7 +47,7 @@ public class ScenarioLoader : MonoBehaviour {
     /// </summary>
     private void ReadProvincesAndNations(string nationsMapPath)
     {
-        Texture2D Map = (Texture2D)Resources.Load(nationsMapPath) as Texture2D;
+        Texture2D Map = (Texture2D)Resources.Load(nationsMapPath);
         WorldController.Instance.Width = Map.width;
         WorldController.Instance.Height = Map.height;
         Dictionary<Color, Nation> createdNations = new Dictionary<Color, Nation>();
@@ -111,7 +111,7 @@ public class ScenarioLoader : MonoBehaviour {
 
     private void ReadTerrain(string terrainMapPath)
     {
-        Texture2D terrainMap = (Texture2D)Resources.Load(terrainMapPath) as Texture2D;
+        Texture2D terrainMap = (Texture2D)Resources.Load(terrainMapPath);
         if (terrainMap != null && terrainMapPath.Trim() != string.Empty)
         {
             
@@ -167,7 +167,7 @@ public class ScenarioLoader : MonoBehaviour {
         HashSet<Province> returnList = new HashSet<Province>();
         if (compressMapPath.Trim() != string.Empty)
         {
-            Texture2D land = (Texture2D)Resources.Load(compressMapPath) as Texture2D;
+            Texture2D land = (Texture2D)Resources.Load(compressMapPath);
             if (land != null)
             {
                 Color colorLake = new Color(128f / 255, 128f / 255, 128f / 255);
