@@ -79,12 +79,12 @@ public class WorldLoader : MonoBehaviour
         }
         foreach (XmlElement element in root["messages"].ChildNodes)
         {
-            int contract = int.Parse(element.GetAttribute("contract"));
+            int contractIndex = int.Parse(element.GetAttribute("contract"));
             DiplomaticMessage message = new DiplomaticMessage
             {
                 Sender = world.GetNationByUID(element.GetAttribute("sender")),
                 Receiver = world.GetNationByUID(element.GetAttribute("receiver")),
-                RelatedContract = contract >= 0 ? contracts[contract] : null,
+                RelatedContract = contractIndex >= 0 ? contracts[contractIndex] : null,
                 IsOffer = B(element, "offer"),
                 IsInvitation = B(element, "invitation"),
                 Accepted = B(element, "accepted"),
