@@ -150,8 +150,7 @@ public class WorldSaver : MonoBehaviour
         {
             parts.AppendChild(division.GetComponent<Division>().GetXMLElement(document));
         }
-        Statistics stats = nation.GetComponent<Statistics>();
-        Add(element, "statistics", "rating", stats.Rating);
+        Add(element, "statistics", "rating", nation.GetComponent<Statistics>().Rating);
     }
 
     /// <summary>
