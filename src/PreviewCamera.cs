@@ -151,15 +151,15 @@
              {
                  if (Input.GetMouseButtonDown(0))
                  {
-                     var factor = ((Vector3)Input.mousePosition - (Vector3)RenderTexRect.position);
-                     Vector3 pos = new Vector3(factor.x / RenderTexRect.width, factor.y / RenderTexRect.height, 0);
+                     var offset = (Input.mousePosition - (Vector3)RenderTexRect.position);
+                     Vector3 pos = new Vector3(offset.x / RenderTexRect.width, offset.y / RenderTexRect.height, 0);
                      firstMousePos = CameraInstance.ViewportToWorldPoint(pos);
                  }
 
                  if (Input.GetMouseButton(0))
                  {
-                     var factor = ((Vector3)Input.mousePosition - (Vector3)RenderTexRect.position);
-                     Vector3 pos = new Vector3(factor.x / RenderTexRect.width, factor.y / RenderTexRect.height, 0);
+                     var offset = (Input.mousePosition - (Vector3)RenderTexRect.position);
+                     Vector3 pos = new Vector3(offset.x / RenderTexRect.width, offset.y / RenderTexRect.height, 0);
                      transform.position -= (CameraInstance.ViewportToWorldPoint(pos) - firstMousePos);
                      CurrentScrollDistance += (CameraInstance.ViewportToWorldPoint(pos) - firstMousePos).magnitude;
 
@@ -196,13 +196,13 @@
              if (RectTransformUtility.RectangleContainsScreenPoint(rt, Input.mousePosition, UICamera.Instance.CameraInstance))
              {
                  Vector3 imagePos = UICamera.Instance.CameraInstance.WorldToScreenPoint(panel.transform.position);
-                 var factor = ((Vector3)Input.mousePosition - imagePos);
+                 var offset = (Input.mousePosition - imagePos);
 
                  Vector3[] fourCornersArray = new Vector3[4];
                  panel.GetComponent<RectTransform>().GetWorldCorners(fourCornersArray);
                  float width = UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[3]).x - UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[0]).x;
                  float height = UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[1]).y - UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[0]).y;
-                 Vector3 pos = new Vector3(factor.x / width, factor.y / height, 0);
+                 Vector3 pos = new Vector3(offset.x / width, offset.y / height, 0);
                  var ray = CameraInstance.ViewportPointToRay(pos);
                  var hits = Physics2D.RaycastAll(ray.origin, ray.direction);
                  foreach (var h in hits)
@@ -227,8 +227,7 @@
              panel.GetComponent<RectTransform>().GetWorldCorners(fourCornersArray);
              float width = UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[3]).x - UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[0]).x;
              float height = UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[1]).y - UICamera.Instance.CameraInstance.WorldToScreenPoint(fourCornersArray[0]).y;
-             var rect = new Rect(imagePos.x, imagePos.y, width, height);
-             return rect;
+             return new Rect(imagePos.x, imagePos.y, width, height);
          }
 
          return new Rect();
