@@ -268,17 +268,17 @@ public class Corps : MonoBehaviour, XMLManageable
             {
                 if (prov.Terrain.Water && prov.CountCorps() > 0 && prov.CountCorpsInBattle() == 0)
                 {
-                    bool cool = true;
+                    bool noEnemy = true;
 
                     foreach (Nation n in prov.GetNationsOnIt())
                     {
                         if (n != OwnedBy && OwnedBy.Diplomacy.HasActive<ContractWar>(OwnedBy, n))
                         {
-                            cool = false;
+                            noEnemy = false;
                         }
                     }
 
-                    if (cool)
+                    if (noEnemy)
                     {
                         return prov;
                     }
@@ -345,9 +345,9 @@ public class Corps : MonoBehaviour, XMLManageable
             batt.LetLeave(this);
         }
 
-        Province retrp = GetProvinceForRetreat();
+        Province retreatTarget = GetProvinceForRetreat();
 
-        if (retrp == null)
+        if (retreatTarget == null)
         {
 
             CancelAttack();
@@ -358,7 +358,7 @@ public class Corps : MonoBehaviour, XMLManageable
         else
         {
             WorldController.Instance.CreateFieldSymbol(transform.position, SurrenderSymbol, 0.25f);
-            MoveTo(retrp);
+            MoveTo(retreatTarget);
         }
 
         Surrendered = true;
@@ -409,65 +409,65 @@ public class Corps : MonoBehaviour, XMLManageable
 
     public float GetMaxOrg()
     {
-        float ts = 0;
+        float maxOrg = 0;
 
         foreach (Division d in Divisions)
         {
-            ts += d.MaxOrganisation;
+            maxOrg += d.MaxOrganisation;
         }
 
-        return ts;
+        return maxOrg;
     }
 
     public float GetMaxOrgLand()
     {
-        float ts = 0;
+        float maxOrgOnLand = 0;
 
         foreach (Division d in Divisions)
         {
-            ts += d.GetComponent<DivisionModernizer>().GetPossibleMaxOrg();
+            maxOrgOnLand += d.GetComponent<DivisionModernizer>().GetPossibleMaxOrg();
         }
 
-        return ts;
+        return maxOrgOnLand;
     }
 
     public float GetOrg()
     {
-        float ts = 0;
+        float org = 0;
 
         foreach (Division d in Divisions)
         {
-            ts += d.Organisation;
+            org += d.Organisation;
         }
 
-        return ts;
+        return org;
     }
 
     public Division GetMostOftenDivision()
     {
-        Division f = null;
-        int count = 0;
+        Division mostOften = null;
+        int mostOftenCount = 0;
 
         foreach (Division d in Divisions)
         {
-            int c = 0;
+            int sameNameCount = 0;
 
             foreach (Division dd in Divisions)
             {
                 if (dd.DivisionName == d.DivisionName)
                 {
-                    c++;
+                    sameNameCount++;
                 }
             }
 
-            if (f == null || c > count)
+            if (mostOften == null || sameNameCount > mostOftenCount)
             {
-                f = d;
-                count = c;
+                mostOften = d;
+                mostOftenCount = sameNameCount;
             }
         }
 
-        return f;
+        return mostOften;
     }
 
     public void OnEnteringWater(float maxOrg)
@@ -569,11 +569,11 @@ public class Corps : MonoBehaviour, XMLManageable
 
         node.SetAttribute("surrendered", Surrendered.ToString());
 
-        XmlElement divions = document.CreateElement("divisions");
-        node.AppendChild(divions);
+        XmlElement divisionsNode = document.CreateElement("divisions");
+        node.AppendChild(divisionsNode);
         foreach (Division div in Divisions)
         {
-            divions.AppendChild(div.GetXMLElement(document));
+            divisionsNode.AppendChild(div.GetXMLElement(document));
         }
 
         return node;
@@ -598,18 +598,18 @@ public class Corps : MonoBehaviour, XMLManageable
 
         foreach (XmlElement divisionNode in element.GetElementsByTagName("divisions")[0].ChildNodes)
         {
-            foreach (GameObject poss in OwnedBy.Production.BuildableDivisions)
+            foreach (GameObject buildable in OwnedBy.Production.BuildableDivisions)
             {
-                if (poss.GetComponent<Division>().DivisionName == divisionNode.GetAttribute("name").Replace('_', ' '))
+                if (buildable.GetComponent<Division>().DivisionName == divisionNode.GetAttribute("name").Replace('_', ' '))
                 {
-                    GameObject obj = Instantiate(poss);
+                    GameObject divisionObject = Instantiate(buildable);
 
-                    obj.transform.SetParent(transform);
-                    obj.GetComponent<Division>().OwnedBy = OwnedBy;
-                    obj.GetComponent<Division>().ParseFromXML(divisionNode);
-                    obj.GetComponent<DivisionModernizer>().CalculateFinalValues(true);
+                    divisionObject.transform.SetParent(transform);
+                    divisionObject.GetComponent<Division>().OwnedBy = OwnedBy;
+                    divisionObject.GetComponent<Division>().ParseFromXML(divisionNode);
+                    divisionObject.GetComponent<DivisionModernizer>().CalculateFinalValues(true);
 
-                    Divisions.Add(obj.GetComponent<Division>());
+                    Divisions.Add(divisionObject.GetComponent<Division>());
                 }
             }
         }
