@@ -60,10 +60,10 @@ public class DivisionModernizer : MonoBehaviour, XMLManageable
     {
         TechInfantry infTech = LinkedNation.Research.GetTech<TechInfantry>();
 
-        float newmorg = (int)(StartMaxOrganisation + (EndMaxOrganisation - StartMaxOrganisation) / (infTech.MaxLevel - 1) * (CurrentLevel - 1));
-        newmorg *= LinkedNation.Research.InfOrgFactor;
+        float maxOrg = (int)(StartMaxOrganisation + (EndMaxOrganisation - StartMaxOrganisation) / (infTech.MaxLevel - 1) * (CurrentLevel - 1));
+        maxOrg *= LinkedNation.Research.InfOrgFactor;
 
-        return newmorg;
+        return maxOrg;
     }
     public XmlElement GetXMLElement(XmlDocument document)
     {
