@@ -3,7 +3,7 @@ using UnityEngine;
 public class FieldSymbol : MonoBehaviour
 {
     SpriteRenderer SR;
-    float Way = 0;
+    float Distance = 0;
 
     void Awake()
     {
@@ -13,13 +13,13 @@ public class FieldSymbol : MonoBehaviour
     void Update()
     {
         float movSpeed = 0.1f;
-        float destTime = 0.15f;
+        float destDistance = 0.15f;
 
-        Way += Time.deltaTime * movSpeed;
+        Distance += Time.deltaTime * movSpeed;
 
         transform.Translate(Vector2.up * Time.deltaTime * movSpeed);
 
-        float ratio = Way / destTime;
+        float ratio = Distance / destDistance;
 
         SR.color = Color.Lerp(Color.white, Color.clear, ratio);
 
