@@ -15,21 +15,21 @@ public class GridAutosizer : MonoBehaviour
     public void UpdateGrid()
     {
         GridLayoutGroup glg = GetComponent<GridLayoutGroup>();
-        Vector2 siz = GetComponent<RectTransform>().rect.size;
+        Vector2 size = GetComponent<RectTransform>().rect.size;
 
-        int xc = 1;
-        int yc = 1;
+        int columns = 1;
+        int rows = 1;
         
         if (glg.constraint == GridLayoutGroup.Constraint.FixedColumnCount)
         {
-            xc = glg.constraintCount;
-            yc = (glg.transform.childCount + xc - 1) / xc;
+            columns = glg.constraintCount;
+            rows = (glg.transform.childCount + columns - 1) / columns;
         }
 
         if (glg.constraint == GridLayoutGroup.Constraint.FixedRowCount)
         {
-            yc = glg.constraintCount;
-            xc = (glg.transform.childCount + yc - 1) / yc;
+            rows = glg.constraintCount;
+            columns = (glg.transform.childCount + rows - 1) / rows;
         }
 
         glg.padding = new RectOffset((int)PaddingAllSides, (int)PaddingAllSides, (int)PaddingAllSides, (int)PaddingAllSides);
@@ -47,11 +47,11 @@ public class GridAutosizer : MonoBehaviour
 
         if (!OnlyHorizontal)
         {
-            glg.cellSize = new Vector2((siz.x - PaddingAllSides * 2 - SpacingX * (xc - 1)) / xc, (siz.y - PaddingAllSides * 2 - SpacingY * (yc - 1)) / yc);
+            glg.cellSize = new Vector2((size.x - PaddingAllSides * 2 - SpacingX * (columns - 1)) / columns, (size.y - PaddingAllSides * 2 - SpacingY * (rows - 1)) / rows);
         }
         else
         {
-            glg.cellSize = new Vector2((siz.x - PaddingAllSides * 2 - SpacingX * (xc - 1)) / xc, glg.cellSize.y);
+            glg.cellSize = new Vector2((size.x - PaddingAllSides * 2 - SpacingX * (columns - 1)) / columns, glg.cellSize.y);
         }
     }
 }
