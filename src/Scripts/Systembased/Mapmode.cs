@@ -11,11 +11,11 @@ public abstract class Mapmode : MonoBehaviour
 
         foreach (Province prov in WorldController.Instance.Provinces)
         {
-            Sprite shouldsprite = prov.Terrain.GetSprite();
+            Sprite terrainSprite = prov.Terrain.GetSprite();
 
-            if (prov.SpriteRenderer.sprite != shouldsprite)
+            if (prov.SpriteRenderer.sprite != terrainSprite)
             {
-                prov.SpriteRenderer.sprite = shouldsprite;
+                prov.SpriteRenderer.sprite = terrainSprite;
             }
         }
     }
@@ -30,7 +30,7 @@ public abstract class Mapmode : MonoBehaviour
         {
             HashSet<Province> updates = new HashSet<Province>();
 
-            bool cooperator = view.Diplomacy.CountActiveContracts<ContractAlliance>() > 0;
+            bool hasAlly = view.Diplomacy.CountActiveContracts<ContractAlliance>() > 0;
 
             foreach (Province prov in WorldController.Instance.Provinces)
             {
@@ -47,7 +47,7 @@ public abstract class Mapmode : MonoBehaviour
 
             foreach (Province prov in WorldController.Instance.Provinces)
             {
-                if (prov.ControlledBy == view || prov.CountCorpsOf(view) > 0 || (cooperator && view.Diplomacy.HasActive<ContractAlliance>(view, prov.ControlledBy)))
+                if (prov.ControlledBy == view || prov.CountCorpsOf(view) > 0 || (hasAlly && view.Diplomacy.HasActive<ContractAlliance>(view, prov.ControlledBy)))
                 {
                     if (prov.Fogged)
                     {
@@ -66,9 +66,9 @@ public abstract class Mapmode : MonoBehaviour
                 }
 
                 bool ally = false;
-                ally = cooperator && prov.ControlledBy != view && prov.ControlledBy != null && view.Diplomacy.HasActive<ContractAlliance>(view, prov.ControlledBy);
+                ally = hasAlly && prov.ControlledBy != view && prov.ControlledBy != null && view.Diplomacy.HasActive<ContractAlliance>(view, prov.ControlledBy);
 
-                if (prov.Terrain.Water && cooperator)
+                if (prov.Terrain.Water && hasAlly)
                 {
                     foreach (Nation n in prov.GetNationsOnIt())
                     {
