@@ -159,10 +159,10 @@ public class StrategicManager : MonoBehaviour
 						if (ProvinceCorps[pStrong].Count > 0)
 						{
 							// Get weakest corps in weak province
-							Corps strongestCorpsInWeak = null;
+							Corps weakestCorpsInWeak = null;
 							foreach (Corps cW in ProvinceCorps[pWeak])
-								if (strongestCorpsInWeak == null || cW.GetMaxOrgLand() < strongestCorpsInWeak.GetMaxOrgLand())
-									strongestCorpsInWeak = cW;
+								if (weakestCorpsInWeak == null || cW.GetMaxOrgLand() < weakestCorpsInWeak.GetMaxOrgLand())
+									weakestCorpsInWeak = cW;
 
 							// Spread corps around
 							foreach (Corps cStrong in new HashSet<Corps>(ProvinceCorps[pStrong]))
@@ -183,31 +183,31 @@ public class StrategicManager : MonoBehaviour
 									ProvinceCorps[pStrong].Remove(cStrong);
 									ProvinceCorps[pWeak].Add(cStrong);
 								}
-								else if (strongestCorpsInWeak != null)
+								else if (weakestCorpsInWeak != null)
 								{
 									// ... swap corpses because that would be the most efficient way
 
 									// Save values off weakest corps in weak province
-									float orgStrongestInWeak = strongestCorpsInWeak.GetMaxOrgLand();
+									float orgWeakestInWeak = weakestCorpsInWeak.GetMaxOrgLand();
 
 									// Calculate new potential difference
-									float SwapNewDifference = (ProvinceOrgs[pStrong] - orgCStrong + orgStrongestInWeak) - (( ProvinceOrgs[pWeak] + orgCStrong) - orgStrongestInWeak);
+									float SwapNewDifference = (ProvinceOrgs[pStrong] - orgCStrong + orgWeakestInWeak) - (( ProvinceOrgs[pWeak] + orgCStrong) - orgWeakestInWeak);
 
 									// Decide if that's worth the switch
 									if (Mathf.Abs(SwapNewDifference) < Mathf.Abs(difference))
 									{
 										// ... Do the switch
 										ProvinceOrgs[pStrong] -= orgCStrong;
-										ProvinceOrgs[pStrong] += orgStrongestInWeak;
+										ProvinceOrgs[pStrong] += orgWeakestInWeak;
 										ProvinceOrgs[pWeak] += orgCStrong;
-										ProvinceOrgs[pWeak] -= orgStrongestInWeak;
+										ProvinceOrgs[pWeak] -= orgWeakestInWeak;
 										MilitaryController.Instance.GiveOrderMove(cStrong, pWeak);
-										MilitaryController.Instance.GiveOrderMove(strongestCorpsInWeak, pStrong);
+										MilitaryController.Instance.GiveOrderMove(weakestCorpsInWeak, pStrong);
 										ProvinceCorps[pStrong].Remove(cStrong);
-										ProvinceCorps[pStrong].Add(strongestCorpsInWeak); 
+										ProvinceCorps[pStrong].Add(weakestCorpsInWeak); 
 										ProvinceCorps[pWeak].Add(cStrong);
-										ProvinceCorps[pWeak].Remove(strongestCorpsInWeak);
-										strongestCorpsInWeak = null;
+										ProvinceCorps[pWeak].Remove(weakestCorpsInWeak);
+										weakestCorpsInWeak = null;
 									}
 								}
 								
