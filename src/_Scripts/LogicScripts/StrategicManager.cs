@@ -238,12 +238,12 @@ public class StrategicManager : MonoBehaviour
 		{
 			if (c.OwnedBy == ParentNation)
 			{
-				float tmp = c.GetMaxOrgLand();
-				totalOrgsUnfiltered += tmp;
+				float org = c.GetMaxOrgLand();
+				totalOrgsUnfiltered += org;
 				if (BorderGuards.Contains(c))
-					orgsOfBorderGuards += tmp;
+					orgsOfBorderGuards += org;
 				else
-					orgsExceptBorderGuards += tmp;
+					orgsExceptBorderGuards += org;
 			}
 		}
 
@@ -275,10 +275,10 @@ public class StrategicManager : MonoBehaviour
 				AvailableCorps.Remove(c);
 
 		// Cycle through all orders and give them one corps as long as they don't have enough orgs, repeat cycle until all corps are distributed or all orders have enough corps
-		bool TriedToCorps = true;
-		while (AvailableCorps.Count > 0 && TriedToCorps)
+		bool GaveCorps = true;
+		while (AvailableCorps.Count > 0 && GaveCorps)
 		{
-			TriedToCorps = false;
+			GaveCorps = false;
 			foreach (StrategicOrder order in ValidOrders)
 			{
 				if (order.GetMaxOrg() < OrgDictionary[order])
@@ -295,7 +295,7 @@ public class StrategicManager : MonoBehaviour
 					{
 						order.CorpsSet.Add(corpsForOrder);
 						AvailableCorps.Remove(corpsForOrder);
-						TriedToCorps = true;
+						GaveCorps = true;
 					}
 
 					// Escape if you're out of corps
@@ -323,10 +323,10 @@ public class StrategicManager : MonoBehaviour
 			}
 
 			// Cycle through all orders and give them one corps as long as corps are available, repeat cycle until all corps are distributed
-			TriedToCorps = true;
-			while (AvailableCorps.Count > 0 && TriedToCorps)
+			GaveCorps = true;
+			while (AvailableCorps.Count > 0 && GaveCorps)
 			{
-				TriedToCorps = false;
+				GaveCorps = false;
 
 				List<StrategicOrder> tmpOrders = new List<StrategicOrder>(ValidOrders);
 				while (tmpOrders.Count > 0 && AvailableCorps.Count > 0)
@@ -340,7 +340,7 @@ public class StrategicManager : MonoBehaviour
 						order.CorpsSet.Add(AvailableCorps[0]);
 						AvailableCorps.RemoveAt(0);
 						tmpOrders.Remove(order);
-						TriedToCorps = true;
+						GaveCorps = true;
 					}
 					
 					// Check if the corp is a border guard. If so, check if the order accepts border guards and add to corps
@@ -351,7 +351,7 @@ public class StrategicManager : MonoBehaviour
 							order.CorpsSet.Add(guard);
 							AvailableCorps.Remove(guard);
 							tmpOrders.Remove(order);
-							TriedToCorps = true;
+							GaveCorps = true;
 						}
 
 					// Check if the corp is no border guard. If so, check if the order accepts border guards and add to corps
@@ -362,7 +362,7 @@ public class StrategicManager : MonoBehaviour
 							order.CorpsSet.Add(noGuard);
 							AvailableCorps.Remove(noGuard);
 							tmpOrders.Remove(order);
-							TriedToCorps = true;
+							GaveCorps = true;
 						}
 
 					tmpOrders.Remove(order);
