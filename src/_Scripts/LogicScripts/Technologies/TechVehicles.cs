@@ -55,17 +55,17 @@ public class TechVehicles : Technology
 
 	public override string GetDescription ()
 	{
-		string tmp = string.Empty;
+		string names = string.Empty;
 		foreach(GameObject d in GetOwner().Production.BuildableDivisions)
 		{
 			Division div = d.GetComponent<Division>();
 			if (div.RequiredVehTechLvl == Level+1 && div.HardTarget)
 			{
-				if (tmp != string.Empty)
-					tmp += ", ";
-				tmp += div.DivisionName;
+				if (names != string.Empty)
+					names += ", ";
+				names += div.DivisionName;
 			}
 		}
-		return "新部门 可用的:\n" + tmp;
+		return "新部门 可用的:\n" + names;
 	}
 }
