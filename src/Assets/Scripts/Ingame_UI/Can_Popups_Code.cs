@@ -145,8 +145,8 @@ public class Can_Popups_Code : MonoBehaviour
     {
         Instance.gameObject.SetActive ( true );
 
-        GameObject obj = null;
-        obj = Create ( Instance.PrefabPopupContractRequest );
+        GameObject newPopup = null;
+        newPopup = Create ( Instance.PrefabPopupContractRequest );
 
         List<Nation> nationList = new List<Nation> ( );
         nationList.AddRange ( request.RelatedContract.Members );
@@ -154,8 +154,8 @@ public class Can_Popups_Code : MonoBehaviour
         {
             nationList.Add ( request.Sender );
         }
-        obj.GetComponent<PopupContractRequest> ( ).Show ( request, nationList.ToArray ( ) );
-        Instance.ActivePopups.Add ( obj.GetComponent<PopupContractRequest> ( ) );
+        newPopup.GetComponent<PopupContractRequest> ( ).Show ( request, nationList.ToArray ( ) );
+        Instance.ActivePopups.Add ( newPopup.GetComponent<PopupContractRequest> ( ) );
     }
 
     public static void CreatePopupEnhancements ( Province province )
