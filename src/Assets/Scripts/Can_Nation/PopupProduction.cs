@@ -252,7 +252,7 @@ public class PopupProduction : PopupGeneral
         GameObject go;
         foreach (GameObject b in nation.Production.CurrentlyBuilding)
         {
-            go = (GameObject)Instantiate(PrefabBuildableIcon);
+            go = Instantiate(PrefabBuildableIcon);
             go.transform.SetParent(BuildingList.transform);
             go.transform.localScale = Vector3.one;
             go.GetComponent<BuildableEntry>().LinkedBuildable = b.GetComponent<Buildable>();
@@ -277,7 +277,7 @@ public class PopupProduction : PopupGeneral
         {
             if (b.GetComponent<Buildable>().Locked == false)
             {
-                go = (GameObject)Instantiate(PrefabBuildableIcon);
+                go = Instantiate(PrefabBuildableIcon);
                 go.transform.SetParent(BuildOptionList.transform);
                 go.transform.localScale = Vector3.one;
                 go.GetComponent<BuildableEntry>().LinkedBuildable = b.GetComponent<Buildable>();
@@ -286,7 +286,7 @@ public class PopupProduction : PopupGeneral
         }
         if (nation.Production.PrefabICBM.GetComponent<Buildable>().Locked == false)
         {
-            go = (GameObject)Instantiate(PrefabBuildableIcon);
+            go = Instantiate(PrefabBuildableIcon);
             go.transform.SetParent(BuildOptionList.transform);
             go.transform.localScale = Vector3.one;
             go.GetComponent<BuildableEntry>().LinkedBuildable = nation.Production.PrefabICBM.GetComponent<Buildable>();

@@ -79,7 +79,7 @@ public class PopupResearch : PopupGeneral
         GameObject go;
         foreach (GameObject t in nation.Research.Technologies)
         {
-            go = (GameObject)Instantiate(PrefabTechGridElement);
+            go = Instantiate(PrefabTechGridElement);
             go.GetComponent<TechGridElement>().LinkedTechnology = t.GetComponent<Technology>();
             go.transform.SetParent(Grid.transform);
             go.transform.localScale = Vector3.one;

@@ -65,7 +65,7 @@ public class PopupSplitCorps : PopupGeneral {
 
         foreach (Division d in corps.Divisions)
         {
-            GameObject go = (GameObject)Instantiate(PrefabDivisionEntry);
+            GameObject go = Instantiate(PrefabDivisionEntry);
             go.transform.SetParent(ListCurrentCorps.transform);
             go.transform.localScale = Vector3.one;
             go.GetComponent<DivisionListEntry>().Title.text = d.DivisionName;
