@@ -6,32 +6,32 @@ public class AIProduction : AIAbstract
 {
 	private void UpdateMaxSupplyIP()
 	{
-		float num = 0.5f;
+		float supplyShare = 0.5f;
 		if (this.GetNation().HasGlobalAim<AimEconomyPower>())
 		{
-			num = 0.25f;
+			supplyShare = 0.25f;
 		}
 		if (this.GetNation().HasGlobalAim<AimMilitaryPower>())
 		{
-			num = 0.75f;
+			supplyShare = 0.75f;
 		}
 		if (this.GetNation().HasGlobalAim<AimMilitaryPower>() && this.GetNation().HasGlobalAim<AimEconomyPower>())
 		{
-			num = 0.5f;
+			supplyShare = 0.5f;
 		}
-		this.MaxPossibleSupplyIP = this.GetNation().Industry.GetPossibleSupplyIP() * num;
-		this.MaxPossibleOilSupplyIP = this.GetNation().Industry.GetPossibleOilSupplyIP() * num;
+		this.MaxPossibleSupplyIP = this.GetNation().Industry.GetPossibleSupplyIP() * supplyShare;
+		this.MaxPossibleOilSupplyIP = this.GetNation().Industry.GetPossibleOilSupplyIP() * supplyShare;
 		LocalAimDefendAgainst[] components = this.GetNation().GetComponents<LocalAimDefendAgainst>();
 		for (int i = 0; i < components.Length; i++)
 		{
 			LocalAimDefendAgainst component = components[i];
-			float num2 = this.GetMainAI().GuessArmyOrgAlliance(component.TargetNation);
-			if (num2 > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
+			float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(component.TargetNation);
+			if (enemyOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 			{
-				float num3 = this.GetMainAI().GuessArmySupplyUsageAlliance(component.TargetNation) * 1.2f;
-				if (num3 > this.MaxPossibleSupplyIP)
+				float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(component.TargetNation) * 1.2f;
+				if (enemySupplyUsage > this.MaxPossibleSupplyIP)
 				{
-					this.MaxPossibleSupplyIP = num3;
+					this.MaxPossibleSupplyIP = enemySupplyUsage;
 				}
 			}
 		}
@@ -39,13 +39,13 @@ public class AIProduction : AIAbstract
 		for (int j = 0; j < components2.Length; j++)
 		{
 			LocalAimConquer component2 = components2[j];
-			float num4 = this.GetMainAI().GuessArmyOrgAlliance(component2.TargetNation);
-			if (num4 > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
+			float targetOrg = this.GetMainAI().GuessArmyOrgAlliance(component2.TargetNation);
+			if (targetOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 			{
-				float num5 = this.GetMainAI().GuessArmySupplyUsageAlliance(component2.TargetNation) * 1.2f;
-				if (num5 > this.MaxPossibleSupplyIP)
+				float targetSupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(component2.TargetNation) * 1.2f;
+				if (targetSupplyUsage > this.MaxPossibleSupplyIP)
 				{
-					this.MaxPossibleSupplyIP = num5;
+					this.MaxPossibleSupplyIP = targetSupplyUsage;
 				}
 			}
 		}
@@ -55,13 +55,13 @@ public class AIProduction : AIAbstract
 			{
 				if (!(nation == this.GetNation()))
 				{
-					float num6 = this.GetMainAI().GuessArmyOrgAlliance(nation);
-					if (num6 > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
+					float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(nation);
+					if (enemyOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 					{
-						float num7 = this.GetMainAI().GuessArmySupplyUsageAlliance(nation) * 1.2f;
-						if (num7 > this.MaxPossibleSupplyIP)
+						float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(nation) * 1.2f;
+						if (enemySupplyUsage > this.MaxPossibleSupplyIP)
 						{
-							this.MaxPossibleSupplyIP = num7;
+							this.MaxPossibleSupplyIP = enemySupplyUsage;
 						}
 					}
 				}
@@ -80,57 +80,57 @@ public class AIProduction : AIAbstract
 				this.DivsToSuspend[corps]--;
 			}
 		}
-		float num2 = Mathf.Max(this.GetNation().Industry.GetNeededSuppliesIP(), this.MaxPossibleSupplyIP);
-		float num3 = Mathf.Max(this.GetNation().Industry.GetNeededOilSuppliesIP(), this.MaxPossibleOilSupplyIP);
+		float neededIP = Mathf.Max(this.GetNation().Industry.GetNeededSuppliesIP(), this.MaxPossibleSupplyIP);
+		float neededOilIP = Mathf.Max(this.GetNation().Industry.GetNeededOilSuppliesIP(), this.MaxPossibleOilSupplyIP);
 		List<Division> list = null;
-		if (num2 > this.MaxPossibleSupplyIP)
+		if (neededIP > this.MaxPossibleSupplyIP)
 		{
-			float num4 = num2 - this.MaxPossibleSupplyIP;
+			float excessIP = neededIP - this.MaxPossibleSupplyIP;
 			list = WorldController.Instance.GetDivisionsOf(this.GetNation());
-			while (num4 > 0f)
+			while (excessIP > 0f)
 			{
-				bool flag = false;
+				bool marked = false;
 				foreach (Division division in list)
 				{
 					if (division != null && division.SupplyUsage > 0f && !division.GetCorps().IsInBattle() && division.GetCorps().GetPlace().OwnedBy == this.GetNation())
 					{
 						list.Remove(division);
 						this.MarkDivForSuspension(division);
-						num4 -= division.SupplyUsage;
-						num2 -= division.SupplyUsage;
+						excessIP -= division.SupplyUsage;
+						neededIP -= division.SupplyUsage;
 						if (division.UsesOil)
 						{
-							num3 -= division.SupplyUsage;
+							neededOilIP -= division.SupplyUsage;
 						}
-						flag = true;
+						marked = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!marked)
 				{
 					break;
 				}
 			}
 		}
-		if (num3 > this.MaxPossibleOilSupplyIP)
+		if (neededOilIP > this.MaxPossibleOilSupplyIP)
 		{
-			float num5 = num3 - this.MaxPossibleOilSupplyIP;
+			float excessOilIP = neededOilIP - this.MaxPossibleOilSupplyIP;
 			list = WorldController.Instance.GetDivisionsOf(this.GetNation());
-			while (num5 > 0f)
+			while (excessOilIP > 0f)
 			{
-				bool flag2 = false;
+				bool marked = false;
 				foreach (Division division2 in list)
 				{
 					if (division2 != null && division2.UsesOil && division2.SupplyUsage > 0f && !division2.GetCorps().IsInBattle() && division2.GetCorps().GetPlace().OwnedBy == this.GetNation())
 					{
 						list.Remove(division2);
 						this.MarkDivForSuspension(division2);
-						num5 -= division2.SupplyUsage;
-						flag2 = true;
+						excessOilIP -= division2.SupplyUsage;
+						marked = true;
 						break;
 					}
 				}
-				if (!flag2)
+				if (!marked)
 				{
 					break;
 				}
@@ -144,23 +144,23 @@ public class AIProduction : AIAbstract
 		{
 			return;
 		}
-		Buildable component = this.GetNation().Production.PrefabICBM.GetComponent<Buildable>();
-		if (component.Locked)
+		Buildable icbm = this.GetNation().Production.PrefabICBM.GetComponent<Buildable>();
+		if (icbm.Locked)
 		{
 			return;
 		}
-		bool flag = false;
+		bool alreadyBuilding = false;
 		foreach (GameObject gameObject in this.GetNation().Production.CurrentlyBuilding)
 		{
-			if (gameObject.GetComponent<Buildable>().BuildName == component.BuildName)
+			if (gameObject.GetComponent<Buildable>().BuildName == icbm.BuildName)
 			{
-				flag = true;
+				alreadyBuilding = true;
 				break;
 			}
 		}
-		if (!flag && this.GetNation().Production.CanAfford(component))
+		if (!alreadyBuilding && this.GetNation().Production.CanAfford(icbm))
 		{
-			this.GetNation().Production.BuildElse(component);
+			this.GetNation().Production.BuildElse(icbm);
 		}
 	}
 
@@ -173,142 +173,142 @@ public class AIProduction : AIAbstract
 			return;
 		}
 		float freeIP = this.GetFreeIP();
-		float num = 0f;
-		num = freeIP * 0.5f;
+		float divisionIP = 0f;
+		divisionIP = freeIP * 0.5f;
 		if (this.GetNation().HasGlobalAim<AimMilitaryPower>() && !this.GetNation().HasGlobalAim<AimEconomyPower>())
 		{
-			num = freeIP * 0.75f;
+			divisionIP = freeIP * 0.75f;
 		}
 		if (this.GetNation().HasGlobalAim<AimEconomyPower>() && !this.GetNation().HasGlobalAim<AimMilitaryPower>())
 		{
-			num = freeIP * 0.25f;
+			divisionIP = freeIP * 0.25f;
 		}
 		if (this.GetNation().HasGlobalAim<AimEconomyPower>() && this.GetNation().HasGlobalAim<AimMilitaryPower>())
 		{
-			num = freeIP * 0.5f;
+			divisionIP = freeIP * 0.5f;
 		}
-		List<Division> list = null;
-		List<Division> list2 = null;
+		List<Division> softTargets = null;
+		List<Division> hardTargets = null;
 		foreach (GameObject gameObject in this.GetNation().Production.BuildableDivisions)
 		{
 			if (!gameObject.GetComponent<Buildable>().Locked)
 			{
 				if (!gameObject.GetComponent<Division>().HardTarget)
 				{
-					if (list == null)
+					if (softTargets == null)
 					{
-						list = new List<Division>();
+						softTargets = new List<Division>();
 					}
-					list.Add(gameObject.GetComponent<Division>());
+					softTargets.Add(gameObject.GetComponent<Division>());
 				}
 				else
 				{
-					if (list2 == null)
+					if (hardTargets == null)
 					{
-						list2 = new List<Division>();
+						hardTargets = new List<Division>();
 					}
-					list2.Add(gameObject.GetComponent<Division>());
+					hardTargets.Add(gameObject.GetComponent<Division>());
 				}
 			}
 		}
-		float num2 = 0f;
-		float num3 = 0f;
+		float pendingSupplyIP = 0f;
+		float pendingOilSupplyIP = 0f;
 		foreach (GameObject gameObject2 in this.GetNation().Production.CurrentlyBuilding)
 		{
 			if (gameObject2.GetComponent<Division>() != null)
 			{
-				num2 += gameObject2.GetComponent<Division>().SupplyUsage;
+				pendingSupplyIP += gameObject2.GetComponent<Division>().SupplyUsage;
 				if (gameObject2.GetComponent<Division>().UsesOil)
 				{
-					num3 += gameObject2.GetComponent<Division>().SupplyUsage;
+					pendingOilSupplyIP += gameObject2.GetComponent<Division>().SupplyUsage;
 				}
 			}
 		}
 		foreach (GameObject gameObject3 in this.GetNation().Production.PlacableDivisions)
 		{
-			num2 += gameObject3.GetComponent<Division>().SupplyUsage;
+			pendingSupplyIP += gameObject3.GetComponent<Division>().SupplyUsage;
 			if (gameObject3.GetComponent<Division>().UsesOil)
 			{
-				num3 += gameObject3.GetComponent<Division>().SupplyUsage;
+				pendingOilSupplyIP += gameObject3.GetComponent<Division>().SupplyUsage;
 			}
 		}
-		List<Division> list3 = null;
-		while (num > 0f && neededSuppliesIP + num2 < this.MaxPossibleSupplyIP)
+		List<Division> candidates = null;
+		while (divisionIP > 0f && neededSuppliesIP + pendingSupplyIP < this.MaxPossibleSupplyIP)
 		{
-			list3 = list;
+			candidates = softTargets;
 			if (this.GetMainAI().Char_ArmyType_Infanterist && !this.GetMainAI().Char_ArmyType_Motorized)
 			{
-				list3 = list;
+				candidates = softTargets;
 			}
-			if (neededOilSuppliesIP + num3 < this.MaxPossibleOilSupplyIP)
+			if (neededOilSuppliesIP + pendingOilSupplyIP < this.MaxPossibleOilSupplyIP)
 			{
 				if (this.GetMainAI().Char_ArmyType_Motorized && !this.GetMainAI().Char_ArmyType_Infanterist)
 				{
 					if (UnityEngine.Random.Range(0f, 1f) <= 0.75f)
 					{
-						list3 = list2;
+						candidates = hardTargets;
 					}
 					else
 					{
-						list3 = list;
+						candidates = softTargets;
 					}
 				}
 				if (!this.GetMainAI().Char_ArmyType_Motorized && !this.GetMainAI().Char_ArmyType_Infanterist)
 				{
 					if (UnityEngine.Random.Range(0f, 1f) <= 0.33f)
 					{
-						list3 = list2;
+						candidates = hardTargets;
 					}
 					else
 					{
-						list3 = list;
+						candidates = softTargets;
 					}
 				}
 			}
-			if (list3 == null || list3.Count == 0)
+			if (candidates == null || candidates.Count == 0)
 			{
 				break;
 			}
-			list3 = new List<Division>(list3);
-			List<Division> list4 = new List<Division>();
-			foreach (Division division in new List<Division>(list3))
+			candidates = new List<Division>(candidates);
+			List<Division> standardDivisions = new List<Division>();
+			foreach (Division division in new List<Division>(candidates))
 			{
 				if (division.AI_Standard_Div)
 				{
-					list4.Add(division);
-					list3.Remove(division);
+					standardDivisions.Add(division);
+					candidates.Remove(division);
 				}
 				if (division.AI_Never_Build)
 				{
-					list3.Remove(division);
+					candidates.Remove(division);
 				}
 			}
-			Division division2 = null;
-			if (UnityEngine.Random.Range(0f, 1f) < 0.75f && list4.Count > 0)
+			Division chosen = null;
+			if (UnityEngine.Random.Range(0f, 1f) < 0.75f && standardDivisions.Count > 0)
 			{
-				division2 = list4[UnityEngine.Random.Range(0, list4.Count)];
+				chosen = standardDivisions[UnityEngine.Random.Range(0, standardDivisions.Count)];
 			}
-			else if (list3.Count > 0)
+			else if (candidates.Count > 0)
 			{
-				division2 = list3[UnityEngine.Random.Range(0, list3.Count)];
+				chosen = candidates[UnityEngine.Random.Range(0, candidates.Count)];
 			}
-			else if (list4.Count > 0)
+			else if (standardDivisions.Count > 0)
 			{
-				division2 = list4[UnityEngine.Random.Range(0, list4.Count)];
+				chosen = standardDivisions[UnityEngine.Random.Range(0, standardDivisions.Count)];
 			}
-			if (division2 != null)
+			if (chosen != null)
 			{
-				if (!this.GetNation().Production.CanAfford(division2.GetComponent<Buildable>()))
+				if (!this.GetNation().Production.CanAfford(chosen.GetComponent<Buildable>()))
 				{
 					break;
 				}
-				this.GetNation().Production.BuildDivision(division2);
-				num2 += division2.SupplyUsage;
-				if (division2.UsesOil)
+				this.GetNation().Production.BuildDivision(chosen);
+				pendingSupplyIP += chosen.SupplyUsage;
+				if (chosen.UsesOil)
 				{
-					num3 += division2.SupplyUsage;
+					pendingOilSupplyIP += chosen.SupplyUsage;
 				}
-				num -= division2.GetComponent<Buildable>().CostsIndustryPerRound;
+				divisionIP -= chosen.GetComponent<Buildable>().CostsIndustryPerRound;
 			}
 			else
 			{
@@ -319,36 +319,36 @@ public class AIProduction : AIAbstract
 
 	private float GetFreeIP()
 	{
-		Resource component = this.GetNation().ResourceIndustry.GetComponent<Resource>();
-		AIIndustry component2 = base.GetComponent<AIIndustry>();
-		float num = component.Amount - component2.GetNextSuppliesIP();
-		num -= this.GetNation().Industry.GetNeededProductionIP();
-		return num;
+		Resource industry = this.GetNation().ResourceIndustry.GetComponent<Resource>();
+		AIIndustry aiIndustry = base.GetComponent<AIIndustry>();
+		float freeIP = industry.Amount - aiIndustry.GetNextSuppliesIP();
+		freeIP -= this.GetNation().Industry.GetNeededProductionIP();
+		return freeIP;
 	}
 
 	private void BuildEnhancements()
 	{
-		List<Province> list = null;
-		float num = this.GetFreeIP();
-		if (num > 0f)
+		List<Province> provinces = null;
+		float freeIP = this.GetFreeIP();
+		if (freeIP > 0f)
 		{
-			list = WorldController.Instance.GetOwnedAndControlledProvinces(this.GetNation());
+			provinces = WorldController.Instance.GetOwnedAndControlledProvinces(this.GetNation());
 		}
-		if (num > 0f && list.Count > 0)
+		if (freeIP > 0f && provinces.Count > 0)
 		{
 			List<Province> controlledBorderProvinces_Internal = this.GetMainAI().GetControlledBorderProvinces_Internal(false);
-			while (num > 0f)
+			while (freeIP > 0f)
 			{
-				int num2 = 3;
-				Province province = list[UnityEngine.Random.Range(0, list.Count)];
+				int kinds = 3;
+				Province province = provinces[UnityEngine.Random.Range(0, provinces.Count)];
 				if (controlledBorderProvinces_Internal.Contains(province))
 				{
-					num2 = 4;
+					kinds = 4;
 				}
-				int num3 = 0;
-				int num4 = 0;
-				int num5 = 0;
-				int num6 = 0;
+				int queuedCS = 0;
+				int queuedIndustry = 0;
+				int queuedMaterial = 0;
+				int queuedFortress = 0;
 				foreach (GameObject gameObject in this.GetNation().Production.CurrentlyBuilding)
 				{
 					ProvinceEnhancement component = gameObject.GetComponent<ProvinceEnhancement>();
@@ -357,42 +357,42 @@ public class AIProduction : AIAbstract
 						Buildable component2 = component.GetComponent<Buildable>();
 						if (component2.LinkedEnhancement == province.EnhancementCS)
 						{
-							num3++;
+							queuedCS++;
 						}
 						if (component2.LinkedEnhancement == province.EnhancementIndustry)
 						{
-							num4++;
+							queuedIndustry++;
 						}
 						if (component2.LinkedEnhancement == province.EnhancementMaterial)
 						{
-							num5++;
+							queuedMaterial++;
 						}
 						if (component2.LinkedEnhancement == province.EnhancementFortress)
 						{
-							num6++;
+							queuedFortress++;
 						}
 					}
 				}
-				int num7 = UnityEngine.Random.Range(0, num2);
-				if (province.EnhancementCS.Level + num3 < province.EnhancementCS.MaxLevel && num7 == 0 && this.GetNation().Production.CanAfford(province.EnhancementCS.GetComponent<Buildable>()))
+				int kind = UnityEngine.Random.Range(0, kinds);
+				if (province.EnhancementCS.Level + queuedCS < province.EnhancementCS.MaxLevel && kind == 0 && this.GetNation().Production.CanAfford(province.EnhancementCS.GetComponent<Buildable>()))
 				{
 					this.GetNation().Production.BuildEnhancement(province.EnhancementCS);
-					num -= province.EnhancementCS.GetComponent<Buildable>().CostsIndustryPerRound;
+					freeIP -= province.EnhancementCS.GetComponent<Buildable>().CostsIndustryPerRound;
 				}
-				else if (province.EnhancementIndustry.Level + num4 < province.EnhancementIndustry.MaxLevel && num7 == 1 && this.GetNation().Production.CanAfford(province.EnhancementIndustry.GetComponent<Buildable>()))
+				else if (province.EnhancementIndustry.Level + queuedIndustry < province.EnhancementIndustry.MaxLevel && kind == 1 && this.GetNation().Production.CanAfford(province.EnhancementIndustry.GetComponent<Buildable>()))
 				{
 					this.GetNation().Production.BuildEnhancement(province.EnhancementIndustry);
-					num -= province.EnhancementIndustry.GetComponent<Buildable>().CostsIndustryPerRound;
+					freeIP -= province.EnhancementIndustry.GetComponent<Buildable>().CostsIndustryPerRound;
 				}
-				else if (province.EnhancementMaterial.Level + num5 < province.EnhancementMaterial.MaxLevel && num7 == 2 && this.GetNation().Production.CanAfford(province.EnhancementMaterial.GetComponent<Buildable>()))
+				else if (province.EnhancementMaterial.Level + queuedMaterial < province.EnhancementMaterial.MaxLevel && kind == 2 && this.GetNation().Production.CanAfford(province.EnhancementMaterial.GetComponent<Buildable>()))
 				{
 					this.GetNation().Production.BuildEnhancement(province.EnhancementMaterial);
-					num -= province.EnhancementMaterial.GetComponent<Buildable>().CostsIndustryPerRound;
+					freeIP -= province.EnhancementMaterial.GetComponent<Buildable>().CostsIndustryPerRound;
 				}
-				else if (province.EnhancementFortress.Level + num6 < province.EnhancementFortress.MaxLevel && num7 == 3 && this.GetNation().Production.CanAfford(province.EnhancementFortress.GetComponent<Buildable>()))
+				else if (province.EnhancementFortress.Level + queuedFortress < province.EnhancementFortress.MaxLevel && kind == 3 && this.GetNation().Production.CanAfford(province.EnhancementFortress.GetComponent<Buildable>()))
 				{
 					this.GetNation().Production.BuildEnhancement(province.EnhancementFortress);
-					num -= province.EnhancementFortress.GetComponent<Buildable>().CostsIndustryPerRound;
+					freeIP -= province.EnhancementFortress.GetComponent<Buildable>().CostsIndustryPerRound;
 				}
 				else
 				{
