@@ -53,7 +53,7 @@ public class AIProduction : AIAbstract
 		{
 			foreach (Nation nation in contractWar.Members)
 			{
-				if (!(nation == this.GetNation()))
+				if (nation != this.GetNation())
 				{
 					float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(nation);
 					if (enemyOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
