@@ -10,21 +10,21 @@ public class AIResearch : AIAbstract
 
 	public override void DoNextRound()
 	{
-		float num = 0.33f;
+		float researchShare = 0.33f;
 		if (this.GetNation().HasGlobalAim<AimHighTechState>())
 		{
-			num = 0.5f;
+			researchShare = 0.5f;
 		}
 		if (this.GetNation().HasGlobalAim<AimLowTechState>())
 		{
-			num = 0.15f;
+			researchShare = 0.15f;
 		}
 		if (this.GetNation().Diplomacy.CountActiveContracts<ContractWar>() > 0)
 		{
-			num = 0f;
+			researchShare = 0f;
 		}
-		Resource component = this.GetNation().ResourceMoney.GetComponent<Resource>();
-		this.Money = (component.Amount + component.ProductionPerRound) * num;
+		Resource money = this.GetNation().ResourceMoney.GetComponent<Resource>();
+		this.Money = (money.Amount + money.ProductionPerRound) * researchShare;
 		this.Money -= this.GetNation().Research.GetFinalCosts();
 		if (this.Money <= 0f)
 		{
@@ -44,77 +44,77 @@ public class AIResearch : AIAbstract
 
 	private void DoResearch(float chanceForMilitary)
 	{
-		List<Technology> list = new List<Technology>();
-		List<Technology> list2 = new List<Technology>();
-		list.Add(this.GetNation().Research.GetTech<TechInfantry>());
-		list.Add(this.GetNation().Research.GetTech<TechVehicles>());
-		list.Add(this.GetNation().Research.GetTech<TechMilitaryEdTraining>());
-		list.Add(this.GetNation().Research.GetTech<TechSupplySystem>());
-		list.Add(this.GetNation().Research.GetTech<TechOffensive>());
-		list.Add(this.GetNation().Research.GetTech<TechDefensive>());
-		list.Add(this.GetNation().Research.GetTech<TechDefPlane>());
-		list.Add(this.GetNation().Research.GetTech<TechDefForest>());
-		list.Add(this.GetNation().Research.GetTech<TechDefMountains>());
-		list.Add(this.GetNation().Research.GetTech<TechDefDesert>());
-		list.Add(this.GetNation().Research.GetTech<TechCamouflage>());
-		list.Add(this.GetNation().Research.GetTech<TechICBM>());
-		list2.Add(this.GetNation().Research.GetTech<TechEarlyIndustry>());
-		list2.Add(this.GetNation().Research.GetTech<TechAdvancedIndustry>());
-		list2.Add(this.GetNation().Research.GetTech<TechMetal>());
-		list2.Add(this.GetNation().Research.GetTech<TechOil>());
-		list2.Add(this.GetNation().Research.GetTech<TechMaterial>());
-		foreach (Technology technology in new List<Technology>(list2))
+		List<Technology> militaryTechs = new List<Technology>();
+		List<Technology> economyTechs = new List<Technology>();
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechInfantry>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechVehicles>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechMilitaryEdTraining>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechSupplySystem>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechOffensive>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechDefensive>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechDefPlane>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechDefForest>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechDefMountains>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechDefDesert>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechCamouflage>());
+		militaryTechs.Add(this.GetNation().Research.GetTech<TechICBM>());
+		economyTechs.Add(this.GetNation().Research.GetTech<TechEarlyIndustry>());
+		economyTechs.Add(this.GetNation().Research.GetTech<TechAdvancedIndustry>());
+		economyTechs.Add(this.GetNation().Research.GetTech<TechMetal>());
+		economyTechs.Add(this.GetNation().Research.GetTech<TechOil>());
+		economyTechs.Add(this.GetNation().Research.GetTech<TechMaterial>());
+		foreach (Technology technology in new List<Technology>(economyTechs))
 		{
 			if (technology.Active || technology.Locked || technology.Level == technology.MaxLevel)
 			{
-				list2.Remove(technology);
+				economyTechs.Remove(technology);
 			}
 		}
-		foreach (Technology technology2 in new List<Technology>(list))
+		foreach (Technology technology in new List<Technology>(militaryTechs))
 		{
-			if (technology2.Active || technology2.Locked || technology2.Level == technology2.MaxLevel)
+			if (technology.Active || technology.Locked || technology.Level == technology.MaxLevel)
 			{
-				list.Remove(technology2);
+				militaryTechs.Remove(technology);
 			}
 		}
 		while (this.Money > 0f)
 		{
-			Technology technology3 = null;
+			Technology chosen = null;
 			if (UnityEngine.Random.Range(0f, 1f) < chanceForMilitary)
 			{
-				if (list.Count > 0)
+				if (militaryTechs.Count > 0)
 				{
-					technology3 = list[UnityEngine.Random.Range(0, list.Count)];
+					chosen = militaryTechs[UnityEngine.Random.Range(0, militaryTechs.Count)];
 				}
-				else if (list2.Count > 0)
+				else if (economyTechs.Count > 0)
 				{
-					technology3 = list2[UnityEngine.Random.Range(0, list2.Count)];
+					chosen = economyTechs[UnityEngine.Random.Range(0, economyTechs.Count)];
 				}
 			}
-			else if (list2.Count > 0)
+			else if (economyTechs.Count > 0)
 			{
-				technology3 = list2[UnityEngine.Random.Range(0, list2.Count)];
+				chosen = economyTechs[UnityEngine.Random.Range(0, economyTechs.Count)];
 			}
-			else if (list.Count > 0)
+			else if (militaryTechs.Count > 0)
 			{
-				technology3 = list[UnityEngine.Random.Range(0, list.Count)];
+				chosen = militaryTechs[UnityEngine.Random.Range(0, militaryTechs.Count)];
 			}
-			if (!(technology3 != null))
+			if (!(chosen != null))
 			{
 				break;
 			}
-			if (this.Money >= technology3.MoneyCostsPerRound)
+			if (this.Money >= chosen.MoneyCostsPerRound)
 			{
-				technology3.Active = true;
-				this.Money -= technology3.MoneyCostsPerRound;
+				chosen.Active = true;
+				this.Money -= chosen.MoneyCostsPerRound;
 			}
-			if (list2.Contains(technology3))
+			if (economyTechs.Contains(chosen))
 			{
-				list2.Remove(technology3);
+				economyTechs.Remove(chosen);
 			}
-			if (list.Contains(technology3))
+			if (militaryTechs.Contains(chosen))
 			{
-				list.Remove(technology3);
+				militaryTechs.Remove(chosen);
 			}
 		}
 	}
