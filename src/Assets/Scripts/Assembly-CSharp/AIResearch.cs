@@ -99,7 +99,7 @@ public class AIResearch : AIAbstract
 			{
 				chosen = militaryTechs[UnityEngine.Random.Range(0, militaryTechs.Count)];
 			}
-			if (!(chosen != null))
+			if (chosen == null)
 			{
 				break;
 			}
