@@ -124,46 +124,46 @@ public class AITrading : AIAbstract
 
 	public void Buy()
 	{
-		List<MarketOffer> list = null;
+		List<MarketOffer> candidates = null;
 		if (this.ToBuy.Count > 0 && this.ToSell.Count > 0)
 		{
-			foreach (MarketOffer marketOffer in MarketController.Instance.GetFilteredExcept(this.GetNation(), this.GetNation()))
+			foreach (MarketOffer offer in MarketController.Instance.GetFilteredExcept(this.GetNation(), this.GetNation()))
 			{
-				Resource resourceByName = this.GetNation().GetResourceByName(marketOffer.WannaHave.ResourceName);
-				Resource resourceByName2 = this.GetNation().GetResourceByName(marketOffer.Offering.ResourceName);
-				if (this.ToBuy.Contains(resourceByName2) && this.ToBuyAmount[resourceByName2] > 0f && this.ToSell.Contains(resourceByName))
+				Resource payment = this.GetNation().GetResourceByName(offer.WannaHave.ResourceName);
+				Resource offered = this.GetNation().GetResourceByName(offer.Offering.ResourceName);
+				if (this.ToBuy.Contains(offered) && this.ToBuyAmount[offered] > 0f && this.ToSell.Contains(payment))
 				{
-					if (list == null)
+					if (candidates == null)
 					{
-						list = new List<MarketOffer>();
+						candidates = new List<MarketOffer>();
 					}
-					list.Add(marketOffer);
+					candidates.Add(offer);
 				}
 			}
-			if (list != null)
+			if (candidates != null)
 			{
-				while (list.Count > 0)
+				while (candidates.Count > 0)
 				{
-					MarketOffer marketOffer2 = list[UnityEngine.Random.Range(0, list.Count)];
-					Resource resourceByName3 = this.GetNation().GetResourceByName(marketOffer2.Offering.ResourceName);
-					float num = Mathf.Clamp(this.AvgAmount - resourceByName3.Amount, 0f, marketOffer2.MaxUnits);
-					if (num > 0f && this.ToBuyAmount.ContainsKey(resourceByName3) && this.ToBuyAmount[resourceByName3] > 0f && this.ToBuy.Contains(resourceByName3))
+					MarketOffer offer = candidates[UnityEngine.Random.Range(0, candidates.Count)];
+					Resource offered = this.GetNation().GetResourceByName(offer.Offering.ResourceName);
+					float amount = Mathf.Clamp(this.AvgAmount - offered.Amount, 0f, offer.MaxUnits);
+					if (amount > 0f && this.ToBuyAmount.ContainsKey(offered) && this.ToBuyAmount[offered] > 0f && this.ToBuy.Contains(offered))
 					{
-						marketOffer2.Seller.UpdateNationalResourceAmount(marketOffer2.Offering.ResourceName);
-						if (MarketController.Instance.CanBuy(marketOffer2, num, this.GetNation(), true, true))
+						offer.Seller.UpdateNationalResourceAmount(offer.Offering.ResourceName);
+						if (MarketController.Instance.CanBuy(offer, amount, this.GetNation(), true, true))
 						{
-							MarketController.Instance.LetBuy(marketOffer2, num, this.GetNation());
-							this.ToBuyAmount[resourceByName3] -= num;
-							if (this.ToBuyAmount[resourceByName3] <= 0f)
+							MarketController.Instance.LetBuy(offer, amount, this.GetNation());
+							this.ToBuyAmount[offered] -= amount;
+							if (this.ToBuyAmount[offered] <= 0f)
 							{
-								this.ToBuyAmount.Remove(resourceByName3);
-								this.ToBuy.Remove(resourceByName3);
+								this.ToBuyAmount.Remove(offered);
+								this.ToBuy.Remove(offered);
 							}
-							if (marketOffer2.Seller == Player.Instance.Controlling)
+							if (offer.Seller == Player.Instance.Controlling)
 							{
-								string str = "We sold " + num.ToString("0.00") + " " + marketOffer2.Offering.ResourceName + "\n";
+								string str = "We sold " + amount.ToString("0.00") + " " + offer.Offering.ResourceName + "\n";
 								string message = str;
-								message = message + "for " + num.ToString("0.00") + " " + marketOffer2.WannaHave.ResourceName;
+								message = message + "for " + amount.ToString("0.00") + " " + offer.WannaHave.ResourceName;
 								WorldController.Instance.CreateInfoMessage(message, false, true, new Nation[]
 								{
 									this.GetNation()
@@ -171,8 +171,8 @@ public class AITrading : AIAbstract
 							}
 						}
 					}
-					list.Remove(marketOffer2);
-					if (list.Count == 0)
+					candidates.Remove(offer);
+					if (candidates.Count == 0)
 					{
 						break;
 					}
