@@ -98,7 +98,7 @@ public class AITrading : AIAbstract
 				MarketOffer marketOffer = null;
 				foreach (MarketOffer marketOffer2 in MarketController.Instance.Offers)
 				{
-					if (!(marketOffer2.Seller != seller) && marketOffer2.Offering.ResourceName == offering.ResourceName && marketOffer2.CostsPerUnit == costsPerUnit)
+					if (marketOffer2.Seller == seller && marketOffer2.Offering.ResourceName == offering.ResourceName && marketOffer2.CostsPerUnit == costsPerUnit)
 					{
 						marketOffer = marketOffer2;
 						marketOffer2.MaxUnits = maxUnits;
