@@ -161,8 +161,7 @@ public class AITrading : AIAbstract
 							}
 							if (offer.Seller == Player.Instance.Controlling)
 							{
-								string str = "We sold " + amount.ToString("0.00") + " " + offer.Offering.ResourceName + "\n";
-								string message = str;
+								string message = "We sold " + amount.ToString("0.00") + " " + offer.Offering.ResourceName + "\n";
 								message = message + "for " + amount.ToString("0.00") + " " + offer.WannaHave.ResourceName;
 								WorldController.Instance.CreateInfoMessage(message, false, true, new Nation[]
 								{
