@@ -21,28 +21,28 @@ public class AIProduction : AIAbstract
 		}
 		this.MaxPossibleSupplyIP = this.GetNation().Industry.GetPossibleSupplyIP() * supplyShare;
 		this.MaxPossibleOilSupplyIP = this.GetNation().Industry.GetPossibleOilSupplyIP() * supplyShare;
-		LocalAimDefendAgainst[] components = this.GetNation().GetComponents<LocalAimDefendAgainst>();
-		for (int i = 0; i < components.Length; i++)
+		LocalAimDefendAgainst[] defendAims = this.GetNation().GetComponents<LocalAimDefendAgainst>();
+		for (int i = 0; i < defendAims.Length; i++)
 		{
-			LocalAimDefendAgainst component = components[i];
-			float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(component.TargetNation);
+			LocalAimDefendAgainst defendAim = defendAims[i];
+			float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(defendAim.TargetNation);
 			if (enemyOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 			{
-				float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(component.TargetNation) * 1.2f;
+				float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(defendAim.TargetNation) * 1.2f;
 				if (enemySupplyUsage > this.MaxPossibleSupplyIP)
 				{
 					this.MaxPossibleSupplyIP = enemySupplyUsage;
 				}
 			}
 		}
-		LocalAimConquer[] components2 = this.GetNation().GetComponents<LocalAimConquer>();
-		for (int j = 0; j < components2.Length; j++)
+		LocalAimConquer[] conquerAims = this.GetNation().GetComponents<LocalAimConquer>();
+		for (int j = 0; j < conquerAims.Length; j++)
 		{
-			LocalAimConquer component2 = components2[j];
-			float targetOrg = this.GetMainAI().GuessArmyOrgAlliance(component2.TargetNation);
+			LocalAimConquer conquerAim = conquerAims[j];
+			float targetOrg = this.GetMainAI().GuessArmyOrgAlliance(conquerAim.TargetNation);
 			if (targetOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 			{
-				float targetSupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(component2.TargetNation) * 1.2f;
+				float targetSupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(conquerAim.TargetNation) * 1.2f;
 				if (targetSupplyUsage > this.MaxPossibleSupplyIP)
 				{
 					this.MaxPossibleSupplyIP = targetSupplyUsage;
@@ -51,14 +51,14 @@ public class AIProduction : AIAbstract
 		}
 		foreach (ContractWar contractWar in this.GetNation().Diplomacy.GetActiveContracts<ContractWar>())
 		{
-			foreach (Nation nation in contractWar.Members)
+			foreach (Nation enemy in contractWar.Members)
 			{
-				if (nation != this.GetNation())
+				if (enemy != this.GetNation())
 				{
-					float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(nation);
+					float enemyOrg = this.GetMainAI().GuessArmyOrgAlliance(enemy);
 					if (enemyOrg > this.GetMainAI().GuessArmyOrgAlliance(this.GetNation()))
 					{
-						float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(nation) * 1.2f;
+						float enemySupplyUsage = this.GetMainAI().GuessArmySupplyUsageAlliance(enemy) * 1.2f;
 						if (enemySupplyUsage > this.MaxPossibleSupplyIP)
 						{
 							this.MaxPossibleSupplyIP = enemySupplyUsage;
@@ -119,13 +119,13 @@ public class AIProduction : AIAbstract
 			while (excessOilIP > 0f)
 			{
 				bool marked = false;
-				foreach (Division division2 in list)
+				foreach (Division division in list)
 				{
-					if (division2 != null && division2.UsesOil && division2.SupplyUsage > 0f && !division2.GetCorps().IsInBattle() && division2.GetCorps().GetPlace().OwnedBy == this.GetNation())
+					if (division != null && division.UsesOil && division.SupplyUsage > 0f && !division.GetCorps().IsInBattle() && division.GetCorps().GetPlace().OwnedBy == this.GetNation())
 					{
-						list.Remove(division2);
-						this.MarkDivForSuspension(division2);
-						excessOilIP -= division2.SupplyUsage;
+						list.Remove(division);
+						this.MarkDivForSuspension(division);
+						excessOilIP -= division.SupplyUsage;
 						marked = true;
 						break;
 					}
@@ -150,9 +150,9 @@ public class AIProduction : AIAbstract
 			return;
 		}
 		bool alreadyBuilding = false;
-		foreach (GameObject gameObject in this.GetNation().Production.CurrentlyBuilding)
+		foreach (GameObject building in this.GetNation().Production.CurrentlyBuilding)
 		{
-			if (gameObject.GetComponent<Buildable>().BuildName == icbm.BuildName)
+			if (building.GetComponent<Buildable>().BuildName == icbm.BuildName)
 			{
 				alreadyBuilding = true;
 				break;
@@ -189,17 +189,17 @@ public class AIProduction : AIAbstract
 		}
 		List<Division> softTargets = null;
 		List<Division> hardTargets = null;
-		foreach (GameObject gameObject in this.GetNation().Production.BuildableDivisions)
+		foreach (GameObject divisionPrefab in this.GetNation().Production.BuildableDivisions)
 		{
-			if (!gameObject.GetComponent<Buildable>().Locked)
+			if (!divisionPrefab.GetComponent<Buildable>().Locked)
 			{
-				if (!gameObject.GetComponent<Division>().HardTarget)
+				if (!divisionPrefab.GetComponent<Division>().HardTarget)
 				{
 					if (softTargets == null)
 					{
 						softTargets = new List<Division>();
 					}
-					softTargets.Add(gameObject.GetComponent<Division>());
+					softTargets.Add(divisionPrefab.GetComponent<Division>());
 				}
 				else
 				{
@@ -207,29 +207,29 @@ public class AIProduction : AIAbstract
 					{
 						hardTargets = new List<Division>();
 					}
-					hardTargets.Add(gameObject.GetComponent<Division>());
+					hardTargets.Add(divisionPrefab.GetComponent<Division>());
 				}
 			}
 		}
 		float pendingSupplyIP = 0f;
 		float pendingOilSupplyIP = 0f;
-		foreach (GameObject gameObject2 in this.GetNation().Production.CurrentlyBuilding)
+		foreach (GameObject building in this.GetNation().Production.CurrentlyBuilding)
 		{
-			if (gameObject2.GetComponent<Division>() != null)
+			if (building.GetComponent<Division>() != null)
 			{
-				pendingSupplyIP += gameObject2.GetComponent<Division>().SupplyUsage;
-				if (gameObject2.GetComponent<Division>().UsesOil)
+				pendingSupplyIP += building.GetComponent<Division>().SupplyUsage;
+				if (building.GetComponent<Division>().UsesOil)
 				{
-					pendingOilSupplyIP += gameObject2.GetComponent<Division>().SupplyUsage;
+					pendingOilSupplyIP += building.GetComponent<Division>().SupplyUsage;
 				}
 			}
 		}
-		foreach (GameObject gameObject3 in this.GetNation().Production.PlacableDivisions)
+		foreach (GameObject placable in this.GetNation().Production.PlacableDivisions)
 		{
-			pendingSupplyIP += gameObject3.GetComponent<Division>().SupplyUsage;
-			if (gameObject3.GetComponent<Division>().UsesOil)
+			pendingSupplyIP += placable.GetComponent<Division>().SupplyUsage;
+			if (placable.GetComponent<Division>().UsesOil)
 			{
-				pendingOilSupplyIP += gameObject3.GetComponent<Division>().SupplyUsage;
+				pendingOilSupplyIP += placable.GetComponent<Division>().SupplyUsage;
 			}
 		}
 		List<Division> candidates = null;
@@ -349,25 +349,25 @@ public class AIProduction : AIAbstract
 				int queuedIndustry = 0;
 				int queuedMaterial = 0;
 				int queuedFortress = 0;
-				foreach (GameObject gameObject in this.GetNation().Production.CurrentlyBuilding)
+				foreach (GameObject building in this.GetNation().Production.CurrentlyBuilding)
 				{
-					ProvinceEnhancement component = gameObject.GetComponent<ProvinceEnhancement>();
-					if (component != null)
+					ProvinceEnhancement enhancement = building.GetComponent<ProvinceEnhancement>();
+					if (enhancement != null)
 					{
-						Buildable component2 = component.GetComponent<Buildable>();
-						if (component2.LinkedEnhancement == province.EnhancementCS)
+						Buildable buildable = enhancement.GetComponent<Buildable>();
+						if (buildable.LinkedEnhancement == province.EnhancementCS)
 						{
 							queuedCS++;
 						}
-						if (component2.LinkedEnhancement == province.EnhancementIndustry)
+						if (buildable.LinkedEnhancement == province.EnhancementIndustry)
 						{
 							queuedIndustry++;
 						}
-						if (component2.LinkedEnhancement == province.EnhancementMaterial)
+						if (buildable.LinkedEnhancement == province.EnhancementMaterial)
 						{
 							queuedMaterial++;
 						}
-						if (component2.LinkedEnhancement == province.EnhancementFortress)
+						if (buildable.LinkedEnhancement == province.EnhancementFortress)
 						{
 							queuedFortress++;
 						}
