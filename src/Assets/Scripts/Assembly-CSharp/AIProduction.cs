@@ -73,11 +73,11 @@ public class AIProduction : AIAbstract
 
 	private void MarkCorpsForSuspension()
 	{
-		foreach (Corps corps in new List<Corps>(this.DivsToSuspend.Keys))
+		foreach (Corps corps in new List<Corps>(this.CorpsToSuspend.Keys))
 		{
-			if (this.DivsToSuspend.ContainsKey(corps))
+			if (this.CorpsToSuspend.ContainsKey(corps))
 			{
-				this.DivsToSuspend[corps]--;
+				this.CorpsToSuspend[corps]--;
 			}
 		}
 		float neededIP = Mathf.Max(this.GetNation().Industry.GetNeededSuppliesIP(), this.MaxPossibleSupplyIP);
@@ -404,25 +404,25 @@ public class AIProduction : AIAbstract
 
 	private void MarkDivForSuspension(Division div)
 	{
-		if (!this.DivsToSuspend.ContainsKey(div.GetCorps()))
+		if (!this.CorpsToSuspend.ContainsKey(div.GetCorps()))
 		{
-			this.DivsToSuspend.Add(div.GetCorps(), 2);
+			this.CorpsToSuspend.Add(div.GetCorps(), 2);
 			return;
 		}
-		this.DivsToSuspend[div.GetCorps()] = 2;
+		this.CorpsToSuspend[div.GetCorps()] = 2;
 	}
 
 	private void SuspendCorps()
 	{
-		foreach (Corps corps in new List<Corps>(this.DivsToSuspend.Keys))
+		foreach (Corps corps in new List<Corps>(this.CorpsToSuspend.Keys))
 		{
-			if (this.DivsToSuspend.ContainsKey(corps) && this.DivsToSuspend[corps] <= 0)
+			if (this.CorpsToSuspend.ContainsKey(corps) && this.CorpsToSuspend[corps] <= 0)
 			{
 				if (corps != null && !corps.IsInBattle())
 				{
 					MilitaryController.Instance.SuspendCorps(corps);
 				}
-				this.DivsToSuspend.Remove(corps);
+				this.CorpsToSuspend.Remove(corps);
 			}
 		}
 	}
@@ -433,7 +433,7 @@ public class AIProduction : AIAbstract
 
 	public override void Init()
 	{
-		this.DivsToSuspend = new Dictionary<Corps, int>();
+		this.CorpsToSuspend = new Dictionary<Corps, int>();
 	}
 
 	public override void DoNextRound()
@@ -449,7 +449,7 @@ public class AIProduction : AIAbstract
 
 	private List<Province> controlledBorderProvs;
 
-	private Dictionary<Corps, int> DivsToSuspend;
+	private Dictionary<Corps, int> CorpsToSuspend;
 
 	private float MaxPossibleSupplyIP;
 
