@@ -36,29 +36,29 @@ public class AITrading : AIAbstract
 			this.AvgAmount += resource.Amount;
 		}
 		this.AvgAmount /= (float)this.GetNation().GetTradableResources_Internal().Count;
-		foreach (Resource resource2 in this.GetNation().GetTradableResources_Internal())
+		foreach (Resource resource in this.GetNation().GetTradableResources_Internal())
 		{
-			if (resource2.ProductionPerRound > 0f && resource2.Amount > 0f)
+			if (resource.ProductionPerRound > 0f && resource.Amount > 0f)
 			{
-				this.ToSell.Add(resource2);
+				this.ToSell.Add(resource);
 			}
 		}
-		foreach (Resource resource3 in this.GetNation().GetTradableResources_Internal())
+		foreach (Resource resource in this.GetNation().GetTradableResources_Internal())
 		{
-			if (resource3.Amount < this.AvgAmount)
+			if (resource.Amount < this.AvgAmount)
 			{
 				if (!this.ToBuyCleared)
 				{
 					this.ToBuy.Clear();
 					this.ToBuyCleared = true;
 				}
-				this.ToBuy.Add(resource3);
+				this.ToBuy.Add(resource);
 				if (!this.ToBuyAmountCleared)
 				{
 					this.ToBuyAmount.Clear();
 					this.ToBuyAmountCleared = true;
 				}
-				this.ToBuyAmount.Add(resource3, this.AvgAmount - resource3.Amount);
+				this.ToBuyAmount.Add(resource, this.AvgAmount - resource.Amount);
 			}
 		}
 	}
