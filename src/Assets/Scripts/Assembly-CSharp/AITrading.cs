@@ -95,28 +95,28 @@ public class AITrading : AIAbstract
 			if (this.WannaHaves.Count > 0)
 			{
 				Resource wannaHave = this.WannaHaves[UnityEngine.Random.Range(0, this.WannaHaves.Count)];
-				MarketOffer marketOffer = null;
-				foreach (MarketOffer marketOffer2 in MarketController.Instance.Offers)
+				MarketOffer existingOffer = null;
+				foreach (MarketOffer offer in MarketController.Instance.Offers)
 				{
-					if (marketOffer2.Seller == seller && marketOffer2.Offering.ResourceName == offering.ResourceName && marketOffer2.CostsPerUnit == costsPerUnit)
+					if (offer.Seller == seller && offer.Offering.ResourceName == offering.ResourceName && offer.CostsPerUnit == costsPerUnit)
 					{
-						marketOffer = marketOffer2;
-						marketOffer2.MaxUnits = maxUnits;
-						if (marketOffer2.GetAgeInRounds() >= 5)
+						existingOffer = offer;
+						offer.MaxUnits = maxUnits;
+						if (offer.GetAgeInRounds() >= 5)
 						{
-							marketOffer2.WannaHave = wannaHave;
+							offer.WannaHave = wannaHave;
 						}
 						break;
 					}
 				}
-				if (marketOffer == null)
+				if (existingOffer == null)
 				{
-					MarketOffer marketOffer3 = MarketController.Instance.CreateOffer();
-					marketOffer3.Seller = seller;
-					marketOffer3.Offering = offering;
-					marketOffer3.MaxUnits = maxUnits;
-					marketOffer3.CostsPerUnit = costsPerUnit;
-					marketOffer3.WannaHave = wannaHave;
+					MarketOffer newOffer = MarketController.Instance.CreateOffer();
+					newOffer.Seller = seller;
+					newOffer.Offering = offering;
+					newOffer.MaxUnits = maxUnits;
+					newOffer.CostsPerUnit = costsPerUnit;
+					newOffer.WannaHave = wannaHave;
 				}
 			}
 		}
