@@ -82,19 +82,19 @@ public class AIProduction : AIAbstract
 		}
 		float neededIP = Mathf.Max(this.GetNation().Industry.GetNeededSuppliesIP(), this.MaxPossibleSupplyIP);
 		float neededOilIP = Mathf.Max(this.GetNation().Industry.GetNeededOilSuppliesIP(), this.MaxPossibleOilSupplyIP);
-		List<Division> list = null;
+		List<Division> divisions = null;
 		if (neededIP > this.MaxPossibleSupplyIP)
 		{
 			float excessIP = neededIP - this.MaxPossibleSupplyIP;
-			list = WorldController.Instance.GetDivisionsOf(this.GetNation());
+			divisions = WorldController.Instance.GetDivisionsOf(this.GetNation());
 			while (excessIP > 0f)
 			{
 				bool marked = false;
-				foreach (Division division in list)
+				foreach (Division division in divisions)
 				{
 					if (division != null && division.SupplyUsage > 0f && !division.GetCorps().IsInBattle() && division.GetCorps().GetPlace().OwnedBy == this.GetNation())
 					{
-						list.Remove(division);
+						divisions.Remove(division);
 						this.MarkDivForSuspension(division);
 						excessIP -= division.SupplyUsage;
 						neededIP -= division.SupplyUsage;
@@ -115,15 +115,15 @@ public class AIProduction : AIAbstract
 		if (neededOilIP > this.MaxPossibleOilSupplyIP)
 		{
 			float excessOilIP = neededOilIP - this.MaxPossibleOilSupplyIP;
-			list = WorldController.Instance.GetDivisionsOf(this.GetNation());
+			divisions = WorldController.Instance.GetDivisionsOf(this.GetNation());
 			while (excessOilIP > 0f)
 			{
 				bool marked = false;
-				foreach (Division division in list)
+				foreach (Division division in divisions)
 				{
 					if (division != null && division.UsesOil && division.SupplyUsage > 0f && !division.GetCorps().IsInBattle() && division.GetCorps().GetPlace().OwnedBy == this.GetNation())
 					{
-						list.Remove(division);
+						divisions.Remove(division);
 						this.MarkDivForSuspension(division);
 						excessOilIP -= division.SupplyUsage;
 						marked = true;
