@@ -336,12 +336,12 @@ public class AIProduction : AIAbstract
 		}
 		if (freeIP > 0f && provinces.Count > 0)
 		{
-			List<Province> controlledBorderProvinces_Internal = this.GetMainAI().GetControlledBorderProvinces_Internal(false);
+			List<Province> borderProvinces = this.GetMainAI().GetControlledBorderProvinces_Internal(false);
 			while (freeIP > 0f)
 			{
 				int kinds = 3;
 				Province province = provinces[UnityEngine.Random.Range(0, provinces.Count)];
-				if (controlledBorderProvinces_Internal.Contains(province))
+				if (borderProvinces.Contains(province))
 				{
 					kinds = 4;
 				}
