@@ -21,10 +21,10 @@ public abstract class LocalAim : MonoBehaviour, XMLManageable
 
 	public XmlElement GetXMLElement(XmlDocument document)
 	{
-		XmlElement xmlelement = document.CreateElement(base.GetType().Name);
-		xmlelement.SetAttribute("target", this.TargetNation.GetComponent<UIDContainer>().UID);
-		xmlelement.SetAttribute("duration", this.Duration.ToString());
-		return xmlelement;
+		XmlElement element = document.CreateElement(base.GetType().Name);
+		element.SetAttribute("target", this.TargetNation.GetComponent<UIDContainer>().UID);
+		element.SetAttribute("duration", this.Duration.ToString());
+		return element;
 	}
 
 	public void ParseFromXML(XmlElement element)
