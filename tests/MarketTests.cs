@@ -77,6 +77,9 @@ public class MarketTests
         host.Execute("click BtnDelete");
         Assert.Equal(new[] { aiOffer }, MarketController.Instance.Offers);
 
+        host.Execute("click OfferEntry(Clone)");
+        host.Execute("type InputBuy");
+        host.Execute("click BtnBuy");
         Assert.Contains("ImgSelling: <金属", host.Execute("click OfferEntry(Clone)"));
         host.Execute("type InputBuy 3");
         Assert.Contains("金属 3.0", host.Execute("click BtnBuy"));

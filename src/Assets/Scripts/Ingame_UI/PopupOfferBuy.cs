@@ -53,10 +53,11 @@ public class PopupOfferBuy : PopupGeneral
 	{
 		InputBuy.DeactivateInputField();
 		Nation seller = null;
-		if (MarketController.Instance.CanBuy(offer, float.Parse(InputBuy.text), this.nation, true, true))
+		float.TryParse(InputBuy.text, out float amount);
+		if (MarketController.Instance.CanBuy(offer, amount, this.nation, true, true))
 		{
 			seller = offer.Seller;
-			MarketController.Instance.LetBuy(offer, float.Parse(InputBuy.text), this.nation);
+			MarketController.Instance.LetBuy(offer, amount, this.nation);
 		}
 		else
 		{
