@@ -20,6 +20,8 @@ public class BattleParticles : MonoBehaviour
     private bool CoRunning;
     private float oldRunningTime;
 
+    private const float UpdateInterval = 2.0f / 60.0f;
+
 	void Awake ()
     {
         EffectLight.intensity = 0.0f;
@@ -36,7 +38,7 @@ public class BattleParticles : MonoBehaviour
 
         Invoke("SetLight", 1.25f);
 
-        InvokeRepeating("UpdateX", 0.0f, 2.0f / 60.0f);
+        InvokeRepeating("UpdateX", 0.0f, UpdateInterval);
     }
 
     private void UpdateX()
@@ -59,7 +61,7 @@ public class BattleParticles : MonoBehaviour
                 Arrow.SetActive(true);
             }
 
-            ArrowColorT += ArrowColorFactor * 1.0f * (2.0f / 60.0f);
+            ArrowColorT += ArrowColorFactor * 1.0f * UpdateInterval;
 
             ArrowColorT = Mathf.Clamp(ArrowColorT, 0.0f, 1.0f);
 
@@ -90,7 +92,7 @@ public class BattleParticles : MonoBehaviour
     {
         if (EffectLight.gameObject.activeSelf && LightActive)
         {
-            EffectLight.intensity += LightFactor * 25.0f * 1.5f * (2.0f / 60.0f);
+            EffectLight.intensity += LightFactor * 25.0f * 1.5f * UpdateInterval;
 
             EffectLight.intensity = Mathf.Clamp(EffectLight.intensity, 0.0f, MaxIntensity);
 
