@@ -36,13 +36,21 @@ public class Panel_Requests : MonoBehaviour
     {
         RequestEntry entry = Instantiate(this.PrefabEntry.gameObject).GetComponent<RequestEntry>();
         entry.transform.SetParent(this.PrefabEntry.transform.parent, false);
-        entry.transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * this.entries.Count, 0);
+        this.PlaceInSlot(entry, this.entries.Count);
         entry.LinkedMessage = message;
         Image flag = entry.transform.Find("Flag").GetComponent<Image>();
         message.Sender.ShowFlag(flag);
         entry.transform.Find("Text").GetComponent<Text>().text = message.RelatedContract.ContractName;
         entry.gameObject.SetActive(true);
         this.entries.Add(entry);
+    }
+
+    /// <summary>
+    /// Puts the entry into the slot (0 at the top), one below the other from the prefab's place.
+    /// </summary>
+    private void PlaceInSlot(RequestEntry entry, int slot)
+    {
+        entry.transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * slot, 0);
     }
 
     public List<RequestEntry> GetShownRequests()
@@ -75,7 +83,7 @@ public class Panel_Requests : MonoBehaviour
         }
         for (int i = 0; i < this.entries.Count; i++)
         {
-            this.entries[i].transform.localPosition = this.PrefabEntry.transform.localPosition + new Vector3(0, -40 * i, 0);
+            this.PlaceInSlot(this.entries[i], i);
         }
         if (this.entries.Count == 0)
         {
